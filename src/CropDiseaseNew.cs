@@ -1,0 +1,220 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using System.Net;
+using System;
+using System.Linq;
+using QuariRix.WEBAPIMETHOD;
+using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
+using Android.Graphics;
+using Android.Text;
+
+namespace QuariRix
+{
+
+    [Activity(Label = "Peldenia Kisan", MainLauncher = false)]
+    public class CropDiseaseNew : Android.App.Fragment
+    {
+        int iRowCount;
+        List<string> ProductList = new List<string>();
+        string CropDiseaseId, Diseasename;
+        TableLayout tblProductsList;
+        ImageView image;
+        TextView txtName, txtDes;
+        KisanappWebMethod webConnetor;
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+        }
+
+        public override async void OnActivityCreated(Bundle savedInstanceState)
+        {
+            base.OnActivityCreated(savedInstanceState);
+        }
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
+          Bundle savedInstanceState)
+        {
+            View view = inflater.Inflate(Resource.Layout.CropDiseaseDescription, container, false);
+            webConnetor = new KisanappWebMethod();
+
+            ISharedPreferences diseaseinfo = Android.App.Application.Context.GetSharedPreferences("DiseaseInfo", FileCreationMode.Private);
+            CropDiseaseId = diseaseinfo.GetString("CropDiseaseId", String.Empty);
+            Diseasename = diseaseinfo.GetString("DiseaseName", String.Empty);
+
+            tblProductsList = view.FindViewById<TableLayout>(Resource.Id.grdCropDiseaseNew);
+            image = view.FindViewById<ImageView>(Resource.Id.cropDiseaseImage);
+            txtName = view.FindViewById<TextView>(Resource.Id.txtDiseaseName);
+            txtDes = view.FindViewById<TextView>(Resource.Id.txtDiseaseDes);
+            txtName.Text = Diseasename;
+            txtDes.Text = "Recomended Products";
+
+
+            try
+            {
+                string imgurl = "http://images.example/KisanImage/" + CropDiseaseId + ".jpg";
+                Bitmap bit = GetImageBitmapFromUrl(imgurl);
+                image.SetImageBitmap(bit);
+
+                GetDiseaseDetail(CropDiseaseId);
+                BindDiseaseDetails();
+
+
+            }
+            catch (Exception ex)
+            { }
+
+            return view;
+
+        }
+        public void BindDiseaseDetails()
+        {
+            try
+            {
+                for (int i = 0; i < ProductList.Count; i++)
+                {
+                    string productEntry = Convert.ToString(ProductList[i]);
+                    string[] productParts = productEntry.Split('_');
+                    int ccong;
+                    ccong = productParts.Count();
+                    if (ccong > 1)
+                    {
+
+                        var trhead = new TableRow(this.Activity);
+                        trhead.SetBackgroundColor(Color.White);
+                        trhead.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                        trhead.SetPadding(5, 5, 4, 4);
+
+                        var productNamehead = new TextView(this.Activity) { TextFormatted = Html.FromHtml(Convert.ToString(productParts[0]) + " <a href=\"\" style=\"color: blue\">More Detail</a>") };
+                        productNamehead.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+                        productNamehead.SetTextColor(Color.ParseColor("#000000"));
+                        productNamehead.TextSize = 30;
+                        productNamehead.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+
+                        trhead.AddView(productNamehead);
+                        tblProductsList.AddView(trhead, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+                        trhead.Tag = Convert.ToString(productParts[2]);
+                        trhead.Click += tr1_Click;
+
+                        var tr3head = new TableRow(this.Activity);
+                        tr3head.SetBackgroundColor(Color.White);
+                        tr3head.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5);
+                        tr3head.SetPadding(5, 5, 4, 4);
+
+                        var productNameh3ead = new TextView(this.Activity) { Text = "" };
+                        productNameh3ead.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5);
+
+                        tr3head.AddView(productNameh3ead);
+                        tblProductsList.AddView(tr3head, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5));
+
+                        var tr = new TableRow(this.Activity);
+                        tr.SetBackgroundColor(Color.White);
+                        tr.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                        tr.SetPadding( 5, 5, 4, 4);
+
+                        var productName = new TextView(this.Activity) { Text = "Dosage : "+ Convert.ToString(productParts[1])};
+                        productName.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+                        
+                        productName.TextSize = 14;
+                        productName.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+
+                        tr.AddView(productName);
+                        tblProductsList.AddView(tr, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+
+                     
+                        
+
+                        var tr3 = new TableRow(this.Activity);
+                        tr3.SetBackgroundColor(Color.ParseColor("#617c9e"));
+                        tr3.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1);
+                        tr3.SetPadding( 5, 5, 4, 4);
+
+                        var productName3 = new TextView(this.Activity) { Text = "" };
+                        productName3.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1);
+
+                        tr3.AddView(productName3);
+                        tblProductsList.AddView(tr3, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1));
+
+                        iRowCount = iRowCount + 1;
+                    }
+                }
+            }
+            catch (Exception e) { }
+
+        }
+
+
+        public void tr1_Click(object sender, EventArgs e)
+        {
+            TableRow tablerow = sender as TableRow;
+
+            int rowId = tablerow.Id;
+
+            var cmdid = tablerow.Tag;
+            var observer = tablerow.ViewTreeObserver;
+            tablerow.Selected=true;
+             tablerow.SetBackgroundColor(Android.Graphics.Color.Cyan);
+          
+            string rowIddd = e.ToString();
+            string cmdiddd= cmdid.ToString();
+            Bundle bundle = new Bundle();
+            bundle.PutString("ProductId", cmdiddd);
+
+            ISharedPreferences pdfinfo = Android.App.Application.Context.GetSharedPreferences("ProductDescription", FileCreationMode.Private);
+            ISharedPreferencesEditor pdfeditor = pdfinfo.Edit();
+            pdfeditor.PutString("ProductId", cmdiddd);
+            pdfeditor.PutString("From", "CDIS");
+            pdfeditor.Apply();
+
+            FragmentTransaction trans = FragmentManager.BeginTransaction();
+            Product_Description myFragment = new Product_Description();
+
+            trans.Add(Resource.Id.content_frame, myFragment);
+            trans.Remove(this);
+            trans.Commit();
+            myFragment.Arguments = bundle;
+        }
+        public void GetDiseaseDetail(string Id)
+        {
+
+            try
+            {
+
+                ProductList.Clear();
+                string products = webConnetor.GetProductCropDisease(Id);
+                JArray jsonProductResponse = JArray.Parse(products);
+                for (int i = 0; i < jsonProductResponse.Count; i++)
+                {
+                    string productEntry = jsonProductResponse[i]["Productname"].ToString() + "_" + jsonProductResponse[i]["Dosage"].ToString() + "_" + jsonProductResponse[i]["Productid"].ToString();
+                    ProductList.Add(productEntry);
+                }
+            }
+            catch (Exception e) { }
+
+        }
+
+        private Bitmap GetImageBitmapFromUrl(string url)
+        {
+            Bitmap imageBitmap = null;
+            using (var webClient = new WebClient())
+            {
+                var imageBytes = webClient.DownloadData(url);
+                if (imageBytes != null && imageBytes.Length > 0)
+                {
+                    imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                }
+            }
+
+            return imageBitmap;
+        }
+
+
+
+
+    }
+}

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using QuariRix.WEBAPIMETHOD;
+using Newtonsoft.Json.Linq;
+
+namespace QuariRix
+{
+    [Activity(Label = "Peldenia Kisan", MainLauncher =false)]
+    public class Fungicides_List : Fragment
+    {
+        private List<string> ProductList = new List<string>();
+        int iRowCount;
+        string CatId;
+        TableLayout tblProductsList;
+        private ProgressDialog progress;
+        private KisanappWebMethod webConnetor;
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+        }
+        public override async void OnActivityCreated(Bundle savedInstanceState)
+        {
+            base.OnActivityCreated(savedInstanceState);
+        }
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            var view = inflater.Inflate(Resource.Layout.Fungicides_List, container, false);
+            webConnetor = new KisanappWebMethod();
+
+            var prefs = Application.Context.GetSharedPreferences("CategoryId", FileCreationMode.Private);
+            CatId = prefs.GetString("CATID", String.Empty);
+            tblProductsList = view.FindViewById<TableLayout>(Resource.Id.tblProductsList);
+
+            ProgressDialog pd = ProgressDialog.Show(this.Activity, "", "Getting product list...", true);
+            {
+                pd.SetProgressStyle(ProgressDialogStyle.Spinner);
+                new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+                {
+                    Activity.RunOnUiThread((async () =>
+                    {
+                        GetProductList(CatId);
+                        BindProductlist();
+                        await Task.Delay(100);
+                        pd.Dismiss();
+                    }));
+                })).Start();
+            };
+            return view;
+        }
+
+        public void BindProductlist()
+        {
+            tblProductsList.RemoveAllViews();
+            try
+            {
+                for (int i = 0; i < ProductList.Count; i++)
+                {
+                    string newLine = Convert.ToString(ProductList[i]);
+                    var newstr = newLine.Split('_');
+                    if (newstr.Count() > 1)
+                    {
+                        TableRow tr1 = new TableRow(this.Activity);
+                        tr1.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                        tr1.SetPadding(-30, 13, 2, 2);
+                        TableRow.LayoutParams llp = new TableRow.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                        llp.SetMargins(-300, 0, 0, 5);
+                        tr1.SetBackgroundColor(Android.Graphics.Color.White);
+                        tr1.SetPadding(0, 0, 0, 4);
+                        ImageView im = new ImageView(this.Activity);
+                        string src = "http://app.kisanimages.example/KisanImage/" + Convert.ToString(newstr[0]) + ".jpg";
+                        Bitmap image = GetImageBitmapFromUrl(src);
+                        im.SetImageBitmap(image);
+                        im.SetPadding(0, 40, 0, 0);
+                        im.LayoutParameters = new TableRow.LayoutParams(250, 250);
+                        tr1.AddView(im);
+
+                        TextView txt1 = new TextView(this.Activity);
+                        txt1.Text = Convert.ToString(newstr[1]) + "\n\n" + Convert.ToString(newstr[2]);
+                        txt1.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                        txt1.SetPadding(30, 80, 0, 0);
+                        txt1.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+                        tr1.AddView(txt1);
+                        tr1.Tag = Convert.ToString(newstr[0]);
+                        tr1.Click += new EventHandler(tr_Click);
+                        tblProductsList.AddView(tr1, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+
+                        TableRow trLine = new TableRow(this.Activity);
+                        trLine.SetBackgroundColor(Android.Graphics.Color.ParseColor("#E5DEDD"));
+                        trLine.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 0);
+                        trLine.SetPadding(5, 5, 4, 4);
+                        TextView txtLine = new TextView(this.Activity);
+                        txtLine.Text = "";
+                        txtLine.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1);
+                        trLine.AddView(txtLine);
+                        tblProductsList.AddView(trLine, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 0));
+                        iRowCount = iRowCount + 1;
+                    }
+                }
+            }
+            catch (Exception ex)
+            { }
+        }
+
+        public void tr_Click(object sender, EventArgs e)
+        {
+            TableRow trRow = sender as TableRow;
+            int a = trRow.Id;
+            Java.Lang.Object a1 = trRow.Tag;
+            var s = trRow.ViewTreeObserver;
+            var c = trRow.Selected = true;
+            trRow.SetBackgroundColor(Android.Graphics.Color.Cyan);
+            string str = e.ToString();
+            string str1 = a1.ToString();
+            Bundle bundle = new Bundle();
+            bundle.PutString("ProductId", str1);
+            var prefs2 = Application.Context.GetSharedPreferences("ProductDescription", FileCreationMode.Private);
+            var prefEditor2 = prefs2.Edit();
+            prefEditor2.PutString("ProductId", str1);
+            prefEditor2.PutString("From", "PLIST");
+            prefEditor2.Apply();
+            FragmentTransaction transaction = FragmentManager.BeginTransaction();
+            Product_Description od = new Product_Description();
+            transaction.Add(Resource.Id.content_frame, od);
+            transaction.Remove(this);
+            transaction.Commit();
+            od.Arguments = bundle;
+        }
+        public void GetProductList(string ID)
+        {
+            try
+            {
+                string result;
+                ProductList.Clear();
+                result = webConnetor.GetProductDetails(ID);
+                JArray array = JArray.Parse(result);
+                for (int i = 0; i <= array.Count - 1; i++)
+                {
+                    string aa = ((array[i]["ProductId"])).ToString() + "_" + ((array[i]["Productname"])).ToString() + "_" + ((array[i]["TechName"])).ToString();
+                    ProductList.Add(aa);
+                }
+            }
+            catch (Exception ex)
+            { }
+        }
+
+        private Android.Graphics.Bitmap GetImageBitmapFromUrl(string url)
+        {
+            Android.Graphics.Bitmap imageBitmap = null;
+            try
+            {
+                using (var webClient = new WebClient())
+                {
+                    var imageBytes = webClient.DownloadData(url);
+                    if (imageBytes != null && imageBytes.Length > 0)
+                    {
+                        imageBitmap = Android.Graphics.BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                    }
+                }
+            }
+            catch (Exception ex)
+            { }
+            return imageBitmap;
+        }
+
+    }
+}

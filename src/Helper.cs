@@ -1,0 +1,43 @@
+using System;
+using Java.Net;
+
+namespace QuariRix
+{
+    public class Helper
+    {
+        static string stream = null;
+        public Helper()
+        {
+
+        }
+        public string GetHTTPData(string urlString)
+        {
+            try
+            {
+                URL url = new URL(urlString);
+                using (var urlConnection = (HttpURLConnection)url.OpenConnection())
+                {
+                    if (urlConnection.ResponseCode == Java.Net.HttpStatus.Ok)
+                    {
+                        Java.IO.BufferedReader reader = new Java.IO.BufferedReader(new Java.IO.InputStreamReader(urlConnection.InputStream));
+                        System.Text.StringBuilder sb = new System.Text.StringBuilder();
+
+                        String inputLine;
+                        while ((inputLine = reader.ReadLine()) != null)
+                        {
+                            sb.Append(inputLine);
+                        }
+
+                        stream = sb.ToString();
+                        urlConnection.Disconnect();
+                    }
+                }
+            }
+            catch (Exception ex)
+            { }
+
+            return stream;
+        }
+
+    }
+}

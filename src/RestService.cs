@@ -1,0 +1,9 @@
+namespace QuariRix
+{
+    class RestService
+    {
+        public RestService()
+        {
+        }
+    }
+}

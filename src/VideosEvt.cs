@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Newtonsoft.Json.Linq;
+using QuariRix.WEBAPIMETHOD;
+using Android.Media;
+using Android.Graphics;
+
+
+namespace QuariRix
+{
+    [Activity(Label = "IxdeTra")]
+    public class VideosEvt : Fragment
+    {
+        List<string> DiseaseList = new List<string>();
+        int iRowCount;
+        LinearLayout lytDiseaseName;
+        string CropId, CropName, DiseaseName;
+        TableLayout tblProductsList;
+
+        KisanappWebMethod webConnetor;
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+        }
+        public override async void OnActivityCreated(Bundle savedInstanceState)
+        {
+            base.OnActivityCreated(savedInstanceState);
+        }
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {           
+            View view = inflater.Inflate(Resource.Layout.TabEvents, container, false);
+            webConnetor = new KisanappWebMethod();
+            tblProductsList = view.FindViewById<TableLayout>(Resource.Id.tblDisListView);
+
+            ProgressDialog progressDialog = ProgressDialog.Show(this.Activity, "", "Getting video list...", true);
+            progressDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
+            new System.Threading.Thread(new System.Threading.ThreadStart(delegate
+            {
+                this.Activity.RunOnUiThread(async () =>
+                {
+                    GetVideoList();
+                    BindVideoList();
+                    await Task.Delay(100);
+                    progressDialog.Dismiss();
+                });
+            })).Start();
+
+            return view;
+        }
+       
+        public void BindVideoList()
+        {
+            try
+            {
+                for (int i = 0; i < DiseaseList.Count; i++)
+                {
+                    string LstDiseaseName = Convert.ToString(DiseaseList[i]);
+                    string[] Heading_URL = LstDiseaseName.Split('_');
+                    if (Heading_URL.Count() > 1)
+                    {
+                        TableRow tr = new TableRow(this.Activity);
+                        tr.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 1f);
+                        tr.SetPadding(10, 10, 640, 4);
+
+                        //Image
+                        ImageView img = new ImageView(this.Activity);
+                        string[] URL = Convert.ToString(Heading_URL[1]).Split('/');
+
+                        try
+                        {
+                            string sampleUrl = Convert.ToString(Heading_URL[1]);
+                            int pTFrom = sampleUrl.IndexOf("/") + "/".Length;
+                            int pTo = sampleUrl.LastIndexOf("?");
+                            string thumbnail = sampleUrl.Substring(pTFrom, pTo - pTFrom);
+                            int lastSlash = thumbnail.LastIndexOf("/");
+                            if (lastSlash > 0)
+                            {
+                                thumbnail = thumbnail.Substring(thumbnail.LastIndexOf("/"));
+                            }
+                            thumbnail = thumbnail.Remove(0, 1);
+                            string resultThumbnail = "https://img.youtube.com/vi/" + thumbnail + "/default.jpg";
+
+                            Bitmap imageBitmap = GetImageBitmapFromUrl(resultThumbnail);
+
+                            img.SetImageBitmap(imageBitmap);
+                        }
+                        catch (System.Exception ex)
+                        {
+                            Bitmap imageBitmap = GetImageBitmapFromUrl("http://media.example/images/video_new.jpg");
+                            img.SetImageBitmap(imageBitmap);
+                        }                     
+
+                        img.LayoutParameters = new TableRow.LayoutParams(250, 250, 1f);
+                        tr.AddView(img);                        
+
+                        //Link
+                        string TagURL = Convert.ToString(Heading_URL[1]) + "#" + Convert.ToString(Heading_URL[0]);
+                        tr.Tag = TagURL;
+                        tr.Click += tr_Click;
+                        tblProductsList.AddView(tr, new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 1f));
+
+                        //Heading                        
+                        TableRow tr1s = new TableRow(this.Activity);
+                        tr1s.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
+                        tr1s.SetPadding(5, 5, 4, 4);
+
+                        TextView DisName = new TextView(this.Activity);
+                        DisName.Text = Convert.ToString(Heading_URL[0]);
+                        DisName.SetTextColor(Android.Graphics.Color.ParseColor("#000000"));
+                        DisName.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+                        DisName.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
+                        tr1s.AddView(DisName);
+                        tblProductsList.AddView(tr1s, new TableLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent));
+
+                        //Divider
+                        TableRow tr2 = new TableRow(this.Activity);
+                        tr2.SetBackgroundColor(Android.Graphics.Color.ParseColor("#E5DEDD"));
+                        tr2.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, 1);
+                        tr2.SetPadding(5, 5, 4, 4);
+                        TextView Line = new TextView(this.Activity);
+                        Line.Text = "";
+                        Line.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, 1);
+                        tr2.AddView(Line);
+                        tblProductsList.AddView(tr2, new TableLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, 1));
+
+                        iRowCount++;
+                    }
+                }
+            }
+            catch (System.Exception ex)
+            {
+
+            }
+        }       
+        public void tr_Click(Object sender, EventArgs e)
+        {
+            TableRow tv = sender as TableRow;
+            int rv_Id = tv.Id;
+            var TagURL = tv.Tag;
+
+            var treeObserver = tv.ViewTreeObserver;
+            bool b = (tv.Selected = true);
+            tv.SetBackgroundColor(Android.Graphics.Color.Cyan);
+
+            var tvalue = e.ToString();
+            var newValue = TagURL.ToString();
+            string[] Heading_URL = newValue.Split('#');
+            Bundle args = new Bundle();
+            args.PutString("URL", Convert.ToString(Heading_URL[0]));
+            args.PutString("Heading", Convert.ToString(Heading_URL[1]));
+            var transaction = FragmentManager.BeginTransaction();
+            Video_Play newFragment = new Video_Play();
+            transaction.Add(Resource.Id.content_frame, newFragment);
+            transaction.Remove(this);
+            transaction.Commit();            
+
+            newFragment.Arguments = args;
+        }
+        public void GetVideoList()
+        {
+            try
+            {
+                DiseaseList.Clear();
+                var obj = webConnetor.GetVideos_Event();
+                JArray JsonVal = JArray.Parse(obj);
+                for (int i = 0; i < JsonVal.Count; i++)
+                {
+                    string Contents = ((object)JsonVal[i]["Heading"]).ToString() + "_" + ((object)JsonVal[i]["VideoURL"]).ToString();
+                    DiseaseList.Add(Contents);
+                }
+            }
+            catch (System.Exception ex)
+            {
+
+            }
+        }
+        private Bitmap GetImageBitmapFromUrl(string url)
+        {
+            Bitmap imageBitmap = null;
+
+            using (var webClient = new WebClient())
+            {
+                var imageBytes = webClient.DownloadData(url);
+                if (imageBytes != null && imageBytes.Length > 0)
+                {
+                    imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                }
+            }
+
+            return imageBitmap;
+        }
+
+        public System.IO.Stream GenerateThumbImage(string filePath, long millisecond)
+        {
+            MediaMetadataRetriever mmr = new MediaMetadataRetriever();
+
+            mmr.SetDataSource(filePath);
+
+            Bitmap bitmap = mmr.GetFrameAtTime(millisecond);
+            if (bitmap != null)
+            {
+                System.IO.MemoryStream stream = new System.IO.MemoryStream();
+                bitmap.Compress(Bitmap.CompressFormat.Jpeg, 80, stream);
+                return stream;
+            }
+            else
+            {
+                return null;
+            }
+        }
+    }
+}
