@@ -174,7 +174,7 @@ namespace QuariRix
             FragmentTransaction trans = FragmentManager.BeginTransaction();
             Product_Description myFragment = new Product_Description();
 
-            trans.Add(Resource.Id.content_frame, myFragment);
+            trans.Add(Resource.Id.frameLayout, myFragment);
             trans.Remove(this);
             trans.Commit();
             myFragment.Arguments = bundle;

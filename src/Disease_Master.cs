@@ -182,9 +182,9 @@ namespace QuariRix
             //call fragment
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             var fragment = new Disease_Name();
-            // Adding the next fragment to rlHomeMaster and removing this one in the same
+            // Adding the next fragment to frameLayout and removing this one in the same
             // transaction leaves a single screen in the container.
-            transaction.Add(Resource.Id.rlHomeMaster, fragment);
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
 
             transaction.Commit();

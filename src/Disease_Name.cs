@@ -160,9 +160,9 @@ namespace QuariRix
 
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Disease_Details fragment = new Disease_Details();
-            transaction.Add(Resource.Id.rlHomeMaster, fragment);
+            transaction.Add(Resource.Id.frameLayout, fragment);
             // Adding the details fragment and removing this one in one transaction keeps
-            // rlHomeMaster showing a single screen.
+            // frameLayout showing a single screen.
             transaction.Remove(this);
             transaction.Commit();
             fragment.Arguments = bundle;
@@ -190,7 +190,7 @@ namespace QuariRix
 
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Disease_Details fragment = new Disease_Details();
-            transaction.Add(Resource.Id.rlHomeMaster, fragment);
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
             fragment.Arguments = bundle;
@@ -217,7 +217,7 @@ namespace QuariRix
 
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Disease_Details fragment = new Disease_Details();
-            transaction.Add(Resource.Id.rlHomeMaster, fragment);
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
             fragment.Arguments = bundle;
@@ -244,7 +244,7 @@ namespace QuariRix
 
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Disease_Details fragment = new Disease_Details();
-            transaction.Add(Resource.Id.rlHomeMaster, fragment);
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
             fragment.Arguments = bundle;
@@ -295,7 +295,7 @@ namespace QuariRix
             prefEditor.Apply();
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             var fragment = new Disease_Details();
-            transaction.Add(Resource.Id.rlHomeMaster, fragment);
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
             fragment.Arguments = bundle;

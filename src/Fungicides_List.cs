@@ -132,7 +132,7 @@ namespace QuariRix
             prefEditor2.Apply();
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Product_Description od = new Product_Description();
-            transaction.Add(Resource.Id.content_frame, od);
+            transaction.Add(Resource.Id.frameLayout, od);
             transaction.Remove(this);
             transaction.Commit();
             od.Arguments = bundle;

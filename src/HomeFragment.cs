@@ -164,7 +164,7 @@ namespace QuariRix
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Category_list fc1 = new Category_list();
-            transaction.Add(Resource.Id.content_frame, fc1);
+            transaction.Add(Resource.Id.frameLayout, fc1);
             transaction.Remove(this);
             transaction.Commit();
         }
@@ -180,7 +180,7 @@ namespace QuariRix
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Disease_Master fc1 = new Disease_Master();
-            transaction.Add(Resource.Id.content_frame, fc1);
+            transaction.Add(Resource.Id.frameLayout, fc1);
             transaction.Remove(this);
             transaction.Commit();
         }
@@ -188,7 +188,7 @@ namespace QuariRix
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             VideosEvt fc1 = new VideosEvt();
-            transaction.Add(Resource.Id.content_frame, fc1);
+            transaction.Add(Resource.Id.frameLayout, fc1);
             transaction.Remove(this);
             transaction.Commit();
         }
@@ -196,7 +196,7 @@ namespace QuariRix
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Distributor_List fc1 = new Distributor_List();
-            transaction.Add(Resource.Id.content_frame, fc1);
+            transaction.Add(Resource.Id.frameLayout, fc1);
             transaction.Remove(this);
             transaction.Commit();
         }
@@ -204,7 +204,7 @@ namespace QuariRix
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             Contactus fc1 = new Contactus();
-            transaction.Add(Resource.Id.content_frame, fc1);
+            transaction.Add(Resource.Id.frameLayout, fc1);
             transaction.Remove(this);
             transaction.Commit();
         }

@@ -160,7 +160,7 @@ namespace QuariRix
             args.PutString("Heading", Convert.ToString(Heading_URL[1]));
             var transaction = FragmentManager.BeginTransaction();
             Video_Play newFragment = new Video_Play();
-            transaction.Add(Resource.Id.content_frame, newFragment);
+            transaction.Add(Resource.Id.frameLayout, newFragment);
             transaction.Remove(this);
             transaction.Commit();            
 
