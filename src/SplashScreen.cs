@@ -33,6 +33,7 @@ namespace QuariRix
         {
             base.OnCreate(savedInstanceState);
             webConnetor = new KisanappWebMethod();
+            TryToGetPermissions();
 
             ISharedPreferences prefs = Android.App.Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private);
             String Mobile = prefs.GetString("Username", string.Empty);
