@@ -46,9 +46,9 @@ namespace Android.Text
         {
             var s = Regex.Replace(source ?? "", @"<(style|script)[^>]*>.*?</\1\s*>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\s+", " ");
-            s = Regex.Replace(s, @"<br\s*/?>|</(p|div|tr|h\d|li)\s*>", "\n", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"<br\s*/?>|</?(p|div|tr|h\d|li)(\s[^>]*)?>", "\n", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, "<[^>]*>", "");
-            s = Regex.Replace(s, @" *\n *", "\n");
+            s = Regex.Replace(s, @"( *\n *)+", "\n");
             return new SpannableString(WebUtility.HtmlDecode(s).Trim());
         }
     }
