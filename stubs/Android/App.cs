@@ -49,6 +49,7 @@ namespace Android.App
             app = appAssembly;
             Resources.Load(app);
             Looper.MainLooper.Thread = Thread.CurrentThread;
+            Looper.MainLooper.Clear();
             SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext());
             Activities.Clear();
             Dialogs.Clear();

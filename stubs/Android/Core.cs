@@ -78,6 +78,15 @@ namespace Android.OS
 
         public bool IsCurrentThread => Thread == System.Threading.Thread.CurrentThread;
 
+        // A new start of the app drops what the last one left queued.
+        internal void Clear()
+        {
+            lock (queue)
+            {
+                queue.Clear();
+            }
+        }
+
         public void Post(Action action, long delayMillis = 0)
         {
             lock (queue)
