@@ -9,6 +9,7 @@
  */
 using System;
 using Android.App;
+using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V4.App;
