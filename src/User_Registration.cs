@@ -63,7 +63,7 @@ namespace QuariRix
 
             try
             {
-                progress = new ProgressDialog(this);
+                var progress = new ProgressDialog(this);
                 progress.Indeterminate = true;
                 progress.SetProgressStyle(ProgressDialogStyle.Spinner);
                 progress.SetMessage("Gettting States, Please Wait.....");
