@@ -93,7 +93,19 @@ namespace Android.App
             }
         }
 
-        public static void PressBack() => Top?.DispatchKey(Keycode.Back);
+        // Back closes the dialog on top, if the user may close it, before it reaches the activity.
+        public static void PressBack()
+        {
+            var dialog = Dialogs.LastOrDefault();
+            if (dialog == null)
+            {
+                Top?.DispatchKey(Keycode.Back);
+            }
+            else if (dialog.Cancelable)
+            {
+                dialog.Dismiss();
+            }
+        }
 
         // The dialog shown last that has a button with this label.
         public static void PressDialogButton(string label)
@@ -430,6 +442,10 @@ namespace Android.App
 
     public class Dialog : Java.Lang.Object
     {
+        public bool Cancelable { get; private set; } = true;
+
+        public void SetCancelable(bool flag) => Cancelable = flag;
+
         public void Show() => Device.Dialogs.Add(this);
 
         public void Dismiss() => Device.Dialogs.Remove(this);
@@ -496,7 +512,6 @@ namespace Android.App
         }
 
         public bool Indeterminate { get; set; }
-        public bool Cancelable { get; private set; } = true;
         public ProgressDialogStyle Style { get; private set; }
 
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate)
@@ -510,6 +525,5 @@ namespace Android.App
 
         public void SetMessage(string message) => Message = message;
 
-        public void SetCancelable(bool flag) => Cancelable = flag;
     }
 }
