@@ -107,7 +107,13 @@ namespace QuariRix.Stubs
             request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
             request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyCertSign, true));
             request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
-            cert = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(90));
+            // A restart on the same store keeps its certificate, which clients may already trust.
+            var pfx = Path.Combine(StoreDir, "kisan-cert.pfx");
+            if (!File.Exists(pfx))
+            {
+                File.WriteAllBytes(pfx, request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(90)).Export(X509ContentType.Pfx));
+            }
+            cert = X509CertificateLoader.LoadPkcs12FromFile(pfx, null);
             CertFile = Path.Combine(StoreDir, "kisan-cert.pem");
             CertBundle = Path.Combine(StoreDir, "ca-bundle.pem");
             File.WriteAllText(CertFile, cert.ExportCertificatePem() + "\n");
