@@ -123,7 +123,7 @@ namespace QuariRix.Stubs
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            _ = AcceptLoop();
+            _ = Task.Run(AcceptLoop); // off the caller's synchronization context
         }
 
         /// <summary>
