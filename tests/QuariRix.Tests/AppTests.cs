@@ -163,7 +163,6 @@ namespace QuariRix.Tests
             Assert.Equal("HomeFragment", Page);
 
             Back();
-            Back();
             Button("Ok");
             Assert.Equal(0, Device.ExitCode);
             Assert.Empty(Device.Activities);
