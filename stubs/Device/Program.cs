@@ -81,7 +81,7 @@ static class Program
         }
     }
 
-    static int Id(string name) => name == "home" ? Android.Resource.Id.Home : Resources.App.IdOf("@id/" + name);
+    static int Id(string name) => Resources.App.IdOf("@id/" + name);
 
     static T View<T>(string name) where T : View =>
         Device.Top.FindViewById<T>(Id(name)) ?? throw new ArgumentException("no view " + name + " on screen");
