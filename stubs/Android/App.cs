@@ -49,10 +49,16 @@ namespace Android.App
             app = appAssembly;
             Resources.Load(app);
             Looper.MainLooper.Thread = Thread.CurrentThread;
+            // The app blocks threads on its requests; enough pool threads keep their replies (and
+            // timers) from waiting on thread injection past the looper's quiet time.
+            ThreadPool.SetMinThreads(32, 32);
             Looper.MainLooper.Clear();
             SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext());
             Activities.Clear();
             Dialogs.Clear();
+            Toasts.Clear();
+            SentIntents.Clear();
+            PermissionRequest = null;
             Crashed = null;
             ExitCode = null;
             var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);

@@ -49,7 +49,6 @@ namespace Android.Content
         public string Action { get; }
         public Android.Net.Uri Data { get; }
         public Type Component { get; }
-        public IReadOnlyDictionary<string, string> Extras => extras;
 
         public Intent PutExtra(string name, string value)
         {

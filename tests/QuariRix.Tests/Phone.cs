@@ -72,12 +72,7 @@ namespace QuariRix.Tests
             Restart();
         }
 
-        public static void Restart()
-        {
-            Device.Toasts.Clear();
-            Device.SentIntents.Clear();
-            Device.Start(typeof(MainActivity).Assembly);
-        }
+        public static void Restart() => Device.Start(typeof(MainActivity).Assembly);
 
         public static int Id(string name) => Resources.App.IdOf("@id/" + name);
 
