@@ -2,6 +2,7 @@
 // and dialogs, and Device, the phone that the host (stubs/Device) or a test drives.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,6 +44,29 @@ namespace Android.App
         public static Exception Crashed { get; private set; }
         public static int? ExitCode { get; private set; }
 
+        // Requests the app's main thread waited on: the screen froze for each.
+        public static List<string> MainThreadRequests { get; } = new List<string>();
+
+        static Device()
+        {
+            ActivitySource.AddActivityListener(new ActivityListener
+            {
+                ShouldListenTo = source => source.Name == "System.Net.Http",
+                Sample = (ref ActivityCreationOptions<ActivityContext> options) => ActivitySamplingResult.AllData,
+                ActivityStarted = request =>
+                {
+                    if (Looper.MainLooper.IsCurrentThread)
+                    {
+                        Console.Error.WriteLine("The app's main thread waits on " + request.GetTagItem("url.full"));
+                        lock (MainThreadRequests)
+                        {
+                            MainThreadRequests.Add((string)request.GetTagItem("url.full"));
+                        }
+                    }
+                },
+            });
+        }
+
         // Starts the app's launcher activity on this thread, which becomes its main thread.
         public static void Start(Assembly appAssembly)
         {
@@ -58,6 +82,7 @@ namespace Android.App
             Dialogs.Clear();
             Toasts.Clear();
             SentIntents.Clear();
+            MainThreadRequests.Clear();
             PermissionRequest = null;
             Crashed = null;
             ExitCode = null;

@@ -55,6 +55,11 @@ namespace Android.OS
         }
     }
 
+    // Android's answer to a Java network call on the main thread.
+    public class NetworkOnMainThreadException : Exception
+    {
+    }
+
     public class Bundle : Java.Lang.Object
     {
         readonly Dictionary<string, string> values = new Dictionary<string, string>();

@@ -78,6 +78,10 @@ namespace Java.Net
         {
             if (response == null)
             {
+                if (Android.OS.Looper.MainLooper.IsCurrentThread)
+                {
+                    throw new Android.OS.NetworkOnMainThreadException();
+                }
                 response = Client.Send(new HttpRequestMessage(HttpMethod.Get, url));
                 body = new MemoryStream();
                 response.Content.ReadAsStream().CopyTo(body);

@@ -72,7 +72,11 @@ namespace QuariRix.Tests
             Restart();
         }
 
-        public static void Restart() => Device.Start(typeof(MainActivity).Assembly);
+        public static void Restart()
+        {
+            Device.Start(typeof(MainActivity).Assembly);
+            Assert.Empty(Device.MainThreadRequests);
+        }
 
         public static int Id(string name) => Resources.App.IdOf("@id/" + name);
 
@@ -80,7 +84,12 @@ namespace QuariRix.Tests
 
         public static string Text(string id) => View<TextView>(id).Text;
 
-        public static void Idle() => Looper.MainLooper.RunUntilIdle();
+        // Lets the app work until it waits for the user; its main thread must not wait on the network.
+        public static void Idle()
+        {
+            Looper.MainLooper.RunUntilIdle();
+            Assert.Empty(Device.MainThreadRequests);
+        }
 
         public static void Tap(string id)
         {
