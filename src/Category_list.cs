@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -21,13 +22,17 @@ namespace QuariRix
             var view = inflater.Inflate(Resource.Layout.CategoryList, container, false);
             webConnetor = new KisanappWebMethod();
             lvCategory = view.FindViewById<ListView>(Resource.Id.lvCategory);
-            try
+            // Already on the UI thread, this runs at once up to its await; the service call runs off it.
+            Activity.RunOnUiThread(async () =>
             {
-                categories = JsonConvert.DeserializeObject<List<Category>>(webConnetor.GetProductCategory());
-            }
-            catch (Exception ex)
-            { }
-            lvCategory.Adapter = new ArrayAdapter<string>(Activity, Resource.Layout.SpinnerList, categories.ConvertAll(c => c.Name));
+                try
+                {
+                    categories = JsonConvert.DeserializeObject<List<Category>>(await Task.Run(() => webConnetor.GetProductCategory()));
+                }
+                catch (Exception ex)
+                { }
+                lvCategory.Adapter = new ArrayAdapter<string>(Activity, Resource.Layout.SpinnerList, categories.ConvertAll(c => c.Name));
+            });
             lvCategory.ItemClick += lvCategory_ItemClick;
             return view;
         }

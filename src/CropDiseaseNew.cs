@@ -7,6 +7,7 @@ using Android.Widget;
 using System.Net;
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using QuariRix.WEBAPIMETHOD;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
@@ -55,19 +56,24 @@ namespace QuariRix
             txtDes.Text = "Recomended Products";
 
 
-            try
+            // Already on the UI thread, this runs at once up to its first await; the downloads
+            // run off it.
+            Activity.RunOnUiThread(async () =>
             {
-                string imgurl = "http://images.example/KisanImage/" + CropDiseaseId + ".jpg";
-                Bitmap bit = GetImageBitmapFromUrl(imgurl);
-                image.SetImageBitmap(bit);
+                try
+                {
+                    string imgurl = "http://images.example/KisanImage/" + CropDiseaseId + ".jpg";
+                    Bitmap bit = await Task.Run(() => GetImageBitmapFromUrl(imgurl));
+                    image.SetImageBitmap(bit);
 
-                GetDiseaseDetail(CropDiseaseId);
-                BindDiseaseDetails();
+                    await Task.Run(() => GetDiseaseDetail(CropDiseaseId));
+                    BindDiseaseDetails();
 
 
-            }
-            catch (Exception ex)
-            { }
+                }
+                catch (Exception ex)
+                { }
+            });
 
             return view;
 
@@ -201,14 +207,19 @@ namespace QuariRix
         private Bitmap GetImageBitmapFromUrl(string url)
         {
             Bitmap imageBitmap = null;
-            using (var webClient = new WebClient())
+            try
             {
-                var imageBytes = webClient.DownloadData(url);
-                if (imageBytes != null && imageBytes.Length > 0)
+                using (var webClient = new WebClient())
                 {
-                    imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                    var imageBytes = webClient.DownloadData(url);
+                    if (imageBytes != null && imageBytes.Length > 0)
+                    {
+                        imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                    }
                 }
             }
+            catch (Exception ex)
+            { }
 
             return imageBitmap;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -27,18 +28,22 @@ namespace QuariRix
             string Disease = details.GetString("DISEASE", string.Empty);
             view.FindViewById<TextView>(Resource.Id.txtDiseaseGroup).Text = CropName + " - " + Disease;
             lvDiseaseDetails = view.FindViewById<ListView>(Resource.Id.lvDiseaseDetails);
-            try
+            // Already on the UI thread, this runs at once up to its await; the service call runs off it.
+            Activity.RunOnUiThread(async () =>
             {
-                JArray array = JArray.Parse(webConnetor.GetCropDiseaseDetails(CropId, Disease));
-                for (int i = 0; i < array.Count; i++)
+                try
                 {
-                    DiseaseIds.Add(array[i]["CropDiseaseId"].ToString());
-                    DiseaseNames.Add(array[i]["DiseaseName"].ToString());
+                    JArray array = JArray.Parse(await Task.Run(() => webConnetor.GetCropDiseaseDetails(CropId, Disease)));
+                    for (int i = 0; i < array.Count; i++)
+                    {
+                        DiseaseIds.Add(array[i]["CropDiseaseId"].ToString());
+                        DiseaseNames.Add(array[i]["DiseaseName"].ToString());
+                    }
                 }
-            }
-            catch (Exception ex)
-            { }
-            lvDiseaseDetails.Adapter = new ArrayAdapter<string>(Activity, Resource.Layout.SpinnerList, DiseaseNames);
+                catch (Exception ex)
+                { }
+                lvDiseaseDetails.Adapter = new ArrayAdapter<string>(Activity, Resource.Layout.SpinnerList, DiseaseNames);
+            });
             lvDiseaseDetails.ItemClick += lvDiseaseDetails_ItemClick;
             return view;
         }

@@ -71,10 +71,18 @@ namespace QuariRix
 
 
             lvdiseasename = view.FindViewById<ListView>(Resource.Id.lvdiseasename);
-            // The service call runs synchronously here, so the list is complete before the adapter
-            // is attached; an exception from it or from parsing leaves OnCreateView.
-            adapter = new CategoryAdapter(Activity, GetSpacecrafts());
-            lvdiseasename.Adapter = adapter;
+            // The service call runs off the UI thread, and the adapter is attached once the list is
+            // complete; an exception from it or from parsing leaves the list empty.
+            Activity.RunOnUiThread(async () =>
+            {
+                try
+                {
+                    adapter = new CategoryAdapter(Activity, await System.Threading.Tasks.Task.Run(() => GetSpacecrafts()));
+                    lvdiseasename.Adapter = adapter;
+                }
+                catch (System.Exception ex)
+                { }
+            });
             lvdiseasename.ItemClick += Lv_ItemClick;
             return view;
         }

@@ -47,7 +47,7 @@ namespace QuariRix
                 {
                     Activity.RunOnUiThread((async () =>
                     {
-                        GetDistributorList();
+                        await Task.Run(() => GetDistributorList());
                         adapter = new CustomAdapter(this.Activity, GetSpacecrafts());
                         lv.Adapter = adapter;
                         await Task.Delay(100);

@@ -50,8 +50,8 @@ namespace QuariRix
                 {
                     Activity.RunOnUiThread((async () =>
                     {
-                        GetProductList(CatId);
-                        BindProductlist();
+                        await Task.Run(() => GetProductList(CatId));
+                        await BindProductlist();
                         await Task.Delay(100);
                         pd.Dismiss();
                     }));
@@ -60,7 +60,7 @@ namespace QuariRix
             return view;
         }
 
-        public void BindProductlist()
+        public async Task BindProductlist()
         {
             tblProductsList.RemoveAllViews();
             try
@@ -80,7 +80,7 @@ namespace QuariRix
                         tr1.SetPadding(0, 0, 0, 4);
                         ImageView im = new ImageView(this.Activity);
                         string src = "http://app.kisanimages.example/KisanImage/" + Convert.ToString(newstr[0]) + ".jpg";
-                        Bitmap image = GetImageBitmapFromUrl(src);
+                        Bitmap image = await Task.Run(() => GetImageBitmapFromUrl(src));
                         im.SetImageBitmap(image);
                         im.SetPadding(0, 40, 0, 0);
                         im.LayoutParameters = new TableRow.LayoutParams(250, 250);

@@ -12,6 +12,7 @@ namespace QuariRix
         }
         public string GetHTTPData(string urlString)
         {
+            stream = null;
             try
             {
                 URL url = new URL(urlString);

@@ -70,33 +70,45 @@ namespace QuariRix
             nameHumidity = view.FindViewById<TextView>(Resource.Id.nameHumidity);
             nameHumidity1 = view.FindViewById<TextView>(Resource.Id.nameHumidity1);
 
-            string strCity = "";
+            // Already on the UI thread, this runs at once up to its first await; the requests run
+            // off it.
+            Activity.RunOnUiThread(async () =>
+            {
+                string strCity = "";
 
-            // getting city name 
-            try
-            {
-                WebClient wc1 = new WebClient();
-                var response1 = wc1.DownloadString("https://geoip-db.com/json/geoip.php");
-                string[] text = response1.Split(':');
-                string[] text1 = (text[3]).ToString().Split(',');
-                var name = (text1[0]).ToString();
-                strCity = name = (text1[0]).ToString().Substring(1, (text1[0]).ToString().Length - 2);
-                txtNameWeather1.Text = strCity;
-            }catch(Exception)
-            {
-                txtNameWeather1.Text = "";
-            }
+                // getting city name 
+                try
+                {
+                    WebClient wc1 = new WebClient();
+                    var response1 = await Task.Run(() => wc1.DownloadString("https://geoip-db.com/json/geoip.php"));
+                    string[] text = response1.Split(':');
+                    string[] text1 = (text[3]).ToString().Split(',');
+                    var name = (text1[0]).ToString();
+                    strCity = name = (text1[0]).ToString().Substring(1, (text1[0]).ToString().Length - 2);
+                    txtNameWeather1.Text = strCity;
+                }catch(Exception)
+                {
+                    txtNameWeather1.Text = "";
+                }
 
-            // Getting climate type and climate icon from Weather API
-            var strWeatherresponse = get_web_content("http://api.openweathermap.org/data/2.5/weather?q=" + strCity + "&appid=YOUR_OPENWEATHERMAP_APP_ID");
-            var responseObj = JObject.Parse(strWeatherresponse);
-            foreach (var weather in responseObj["weather"])
-            {
-                var src = "http://openweathermap.org/img/w/" + (string)weather["icon"] + ".png";
-                Bitmap image = GetImageBitmapFromUrl(src);
-                imgWeather.SetImageBitmap(image);
-                txtNameWeather.Text = (string)weather["main"];
-            }
+                // Getting climate type and climate icon from Weather API
+                // An unknown or empty city, or a failed request, leaves the weather empty.
+                try
+                {
+                    var strWeatherresponse = await Task.Run(() => get_web_content("http://api.openweathermap.org/data/2.5/weather?q=" + strCity + "&appid=YOUR_OPENWEATHERMAP_APP_ID"));
+                    var responseObj = JObject.Parse(strWeatherresponse);
+                    foreach (var weather in responseObj["weather"])
+                    {
+                        var src = "http://openweathermap.org/img/w/" + (string)weather["icon"] + ".png";
+                        Bitmap image = await Task.Run(() => GetImageBitmapFromUrl(src));
+                        imgWeather.SetImageBitmap(image);
+                        txtNameWeather.Text = (string)weather["main"];
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            });
 
             // hardcoded humidity and temperature data
             nameTxt.Text = "34.0℃";
@@ -114,7 +126,7 @@ namespace QuariRix
                 {
                     Activity.RunOnUiThread((async () =>
                     {
-                        GetNewsDetails();
+                        await GetNewsDetails();
                         await Task.Delay(100);
                         pd.Dismiss();
                     }));
@@ -129,7 +141,7 @@ namespace QuariRix
             imgFacebook.Click += imgFacebook_Click;
             imgLinkedIn.Click += imgLinkedIn_Click;
             imgConatct.Click += imgConatct_Click;
-            GetrWeatherInfo();
+            Task.Run(() => GetrWeatherInfo());
             return view;
         }
 
@@ -153,8 +165,8 @@ namespace QuariRix
             Uri u = new Uri(url);
             var request = (HttpWebRequest)WebRequest.Create(u);
             request.Method = "GET";
-            var response = (HttpWebResponse)request.GetResponse();
-            var reader = new StreamReader(response.GetResponseStream());
+            using var response = (HttpWebResponse)request.GetResponse();
+            using var reader = new StreamReader(response.GetResponseStream());
             var responseString = reader.ReadToEnd();
             response.Close();
             return responseString;
@@ -229,12 +241,12 @@ namespace QuariRix
             return BitmapFactory.DecodeByteArray(bytearray, 0, bytearray.Length);
         }
 
-        public void GetNewsDetails()
+        public async Task GetNewsDetails()
         {
             try
             {
                 string result;
-                result = webConnetor.GetNews_Event();
+                result = await Task.Run(() => webConnetor.GetNews_Event());
                 JArray array = JArray.Parse(result);
                 for (int i = 0; i <= array.Count - 1; i++)
                 {
@@ -243,7 +255,7 @@ namespace QuariRix
                         if(Convert.ToString((array[i]["Image"]))=="")
                         {
                             var src = "http://app.kisanimages.example/KisanImage/Demo.jpg";
-                            Bitmap image = GetImageBitmapFromUrl(src);
+                            Bitmap image = await Task.Run(() => GetImageBitmapFromUrl(src));
                             imgNews1.SetImageBitmap(image);
 
                         }

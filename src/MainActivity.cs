@@ -353,9 +353,6 @@ namespace QuariRix
                         {
                             if (doubleBackToExitPressedOnce)
                             {
-                                // base.OnBackPressed runs before the dialog is built, so the
-                                // activity's default back handling is applied first.
-                                base.OnBackPressed();
                                 Android.App.AlertDialog.Builder alertDiag = new Android.App.AlertDialog.Builder(this);
                                 alertDiag.SetTitle("Exit");
                                 alertDiag.SetMessage("Are you want to exit");
@@ -369,8 +366,7 @@ namespace QuariRix
                                 });
                                 alertDiag.SetNegativeButton("Cancel", (senderAlert, args) =>
                                 {
-                                    // Cancel puts a fresh HomeFragment in the frame, restoring the
-                                    // home page after the preceding default back handling.
+                                    // Cancel puts a fresh HomeFragment in the frame.
                                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
                                     transaction.Replace(Resource.Id.frameLayout, new HomeFragment()).AddToBackStack(null).Commit();
                                     this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);

@@ -2,8 +2,8 @@
  * Shows one product's image, name, technical name, description and HTML table, using the product
  * id read from the ProductDescription shared preferences. OnCreateView inflates the views, opens a
  * spinner dialog and starts a thread that immediately posts its work back to the UI thread. That
- * work downloads the image, calls GetProductDescription to fill ProductDescription with
- * underscore-joined records, and then calls BindDetails to split them into the views. It dismisses
+ * work downloads the image and calls GetProductDescription off the UI thread, to fill
+ * ProductDescription with underscore-joined records, and then calls BindDetails to split them into the views. It dismisses
  * the dialog after a 100 ms delay. GetProductDescription must run before BindDetails, because the
  * list is their only link.
  */
@@ -67,14 +67,14 @@ namespace QuariRix
             progressDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
             new Thread(new ThreadStart(delegate () {
             // RunOnUiThread queues the block on the UI thread, so the view updates inside it are
-            // allowed, and the download and web call also run there.
+            // allowed; the download and web call run off it.
             this.Activity.RunOnUiThread(async () => {
                 
                 // The image address is the product id with a .jpg suffix.
                 var webUrl = "http://app.products.example/KisanImage/" + ProductId + ".jpg";
-                Bitmap bitmap = GetImageBitmapFromUrl(webUrl);
+                Bitmap bitmap = await System.Threading.Tasks.Task.Run(() => GetImageBitmapFromUrl(webUrl));
                 IMG.SetImageBitmap(bitmap);
-                 GetProductDescription(ProductId);
+                 await System.Threading.Tasks.Task.Run(() => GetProductDescription(ProductId));
                  BindDetails();
                 
                await System.Threading.Tasks.Task.Delay(100);
@@ -169,20 +169,26 @@ namespace QuariRix
 
         List<string> ProductDescription = new List<string>();
         /// <summary>
-        /// Downloads the bytes synchronously and returns null when nothing came back or
-        /// BitmapFactory cannot decode them.
+        /// Downloads the bytes synchronously and returns null when the download fails, nothing
+        /// came back or BitmapFactory cannot decode them.
         /// </summary>
         private Bitmap GetImageBitmapFromUrl(string url)
         {
             Bitmap imageBitmap = null;
 
-            using (var webClient = new WebClient())
+            try
             {
-                var imageBytes = webClient.DownloadData(url);
-                if (imageBytes != null && imageBytes.Length > 0)
+                using (var webClient = new WebClient())
                 {
-                    imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                    var imageBytes = webClient.DownloadData(url);
+                    if (imageBytes != null && imageBytes.Length > 0)
+                    {
+                        imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
             }
 
             return imageBitmap;

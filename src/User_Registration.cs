@@ -70,7 +70,7 @@ namespace QuariRix
                 progress.SetCancelable(false);
                 progress.Show();            
 
-                GetState();
+                await Task.Run(() => GetState());
                 var StateAdapter = new ArrayAdapter<string>(Android.App.Application.Context, Resource.Layout.SpinnerList, ListStateName);
                 StateAdapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
                 StateDD.Adapter = StateAdapter;            
@@ -87,7 +87,7 @@ namespace QuariRix
             {
             }         
         }
-        private void btnRegister_CLick(object sender, EventArgs e)
+        private async void btnRegister_CLick(object sender, EventArgs e)
         {
             string UserName = "";
             try
@@ -142,7 +142,7 @@ namespace QuariRix
                 string UserGender = "";
                 string UserPincode = "";
 
-                webConnetor.PostUserDetails(UserName, UserFullName, UserMobile, UserState, UserDistrict, UserProfession, UserCropName, UserTaluka, UserEmail, UserDOB, UserGender, UserPincode);
+                await Task.Run(() => webConnetor.PostUserDetails(UserName, UserFullName, UserMobile, UserState, UserDistrict, UserProfession, UserCropName, UserTaluka, UserEmail, UserDOB, UserGender, UserPincode));
 
                 ISharedPreferences prefs = Android.App.Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private);
                 ISharedPreferencesEditor editor = prefs.Edit();
@@ -157,6 +157,7 @@ namespace QuariRix
             }
             catch (Exception ex)
             {
+                Toast.MakeText(Android.App.Application.Context, "Registration failed, please try again", ToastLength.Long).Show();
             }
         }
         private async void StateDD_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)

@@ -48,8 +48,8 @@ namespace QuariRix
             {
                 this.Activity.RunOnUiThread(async () =>
                 {
-                    GetVideoList();
-                    BindVideoList();
+                    await Task.Run(() => GetVideoList());
+                    await BindVideoList();
                     await Task.Delay(100);
                     progressDialog.Dismiss();
                 });
@@ -58,7 +58,7 @@ namespace QuariRix
             return view;
         }
        
-        public void BindVideoList()
+        public async Task BindVideoList()
         {
             try
             {
@@ -81,6 +81,10 @@ namespace QuariRix
                             string sampleUrl = Convert.ToString(Heading_URL[1]);
                             int pTFrom = sampleUrl.IndexOf("/") + "/".Length;
                             int pTo = sampleUrl.LastIndexOf("?");
+                            if (pTo < 0)
+                            {
+                                pTo = sampleUrl.Length;
+                            }
                             string thumbnail = sampleUrl.Substring(pTFrom, pTo - pTFrom);
                             int lastSlash = thumbnail.LastIndexOf("/");
                             if (lastSlash > 0)
@@ -90,14 +94,21 @@ namespace QuariRix
                             thumbnail = thumbnail.Remove(0, 1);
                             string resultThumbnail = "https://img.youtube.com/vi/" + thumbnail + "/default.jpg";
 
-                            Bitmap imageBitmap = GetImageBitmapFromUrl(resultThumbnail);
+                            Bitmap imageBitmap = await Task.Run(() => GetImageBitmapFromUrl(resultThumbnail));
 
                             img.SetImageBitmap(imageBitmap);
                         }
                         catch (System.Exception ex)
                         {
-                            Bitmap imageBitmap = GetImageBitmapFromUrl("http://media.example/images/video_new.jpg");
-                            img.SetImageBitmap(imageBitmap);
+                            try
+                            {
+                                Bitmap imageBitmap = await Task.Run(() => GetImageBitmapFromUrl("http://media.example/images/video_new.jpg"));
+                                img.SetImageBitmap(imageBitmap);
+                            }
+                            catch (System.Exception)
+                            {
+                                // Without the fallback image too, the row still shows, with no picture.
+                            }
                         }                     
 
                         img.LayoutParameters = new TableRow.LayoutParams(250, 250, 1f);
@@ -206,11 +217,14 @@ namespace QuariRix
 
             mmr.SetDataSource(filePath);
 
-            Bitmap bitmap = mmr.GetFrameAtTime(millisecond);
+            // The retriever takes the time in microseconds.
+            Bitmap bitmap = mmr.GetFrameAtTime(millisecond * 1000);
+            mmr.Release();
             if (bitmap != null)
             {
                 System.IO.MemoryStream stream = new System.IO.MemoryStream();
                 bitmap.Compress(Bitmap.CompressFormat.Jpeg, 80, stream);
+                stream.Position = 0;
                 return stream;
             }
             else

@@ -100,6 +100,8 @@ namespace Android.Media
         public void SetDataSource(string path) => source = path;
 
         public Bitmap GetFrameAtTime(long timeUs) => null;
+
+        public void Release() => source = null;
     }
 }
 
