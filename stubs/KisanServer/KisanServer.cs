@@ -97,6 +97,8 @@ namespace QuariRix.Stubs
                     : new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(name)).ReadToEnd();
                 CollectImages(data[name[..^5]] = JsonNode.Parse(text, null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }), null);
             }
+            // "-id" in images.json: that image is missing, though another file names it.
+            images.RemoveWhere(id => images.Contains("-" + id) || id.StartsWith("-"));
             StoreDir = Directory.CreateDirectory(storeDir ?? Directory.CreateTempSubdirectory("kisanserver-").FullName).FullName;
 
             var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);

@@ -37,6 +37,11 @@ namespace QuariRix.Tests
             Type("txtName", "Ramesh Patil");
             Type("txtMobile", "5550100999");
             Assert.Empty(Device.Dialogs);
+            Down();
+            Tap("btnRegister");
+            Assert.Equal("Registration failed, please try again", Device.Toasts.Last());
+            Assert.IsType<User_Registration>(Device.Top);
+            Up();
             Tap("btnRegister");
 
             Assert.IsType<MainActivity>(Device.Top);
@@ -157,6 +162,10 @@ namespace QuariRix.Tests
             Back();
             Assert.Empty(Dialogs);
             Looper.MainLooper.Advance(1500);
+            Back();
+            Assert.Equal(new[] { "Exit" }, Dialogs);
+            Back();
+            Assert.Equal("HomeFragment", Page);
             Back();
             Assert.Equal(new[] { "Exit" }, Dialogs);
             Button("Cancel");
@@ -292,7 +301,39 @@ namespace QuariRix.Tests
                 Assert.Empty(Rows("listView1"));
                 Drawer("C_Nav_Events");
                 Assert.Empty(Rows("tblDisListView"));
+                Drawer("C_Nav_Treatment");
+                Row("lvdisease", 4);
+                Assert.Equal("Disease_Name", Page);
+                Assert.Empty(Rows("lvdiseasename"));
+                Drawer("C_Nav_Products");
+                Assert.Equal("HomeFragment", Page);
                 Assert.Null(Device.Crashed);
+            }
+            finally
+            {
+                Up();
+            }
+        }
+
+        [Fact]
+        public void AMissingImageLeavesOnlyItsPictureEmpty()
+        {
+            Up(Data("images.json", "[\"Demo\",\"-D09\",\"-P201\",\"-QxVid0002\"]"));
+            try
+            {
+                Start();
+                Drawer("C_Nav_Treatment");
+                Row("lvdisease", 4);
+                Row("lvdiseasename", 0);
+                Row("lvDiseaseDetails", 0);
+                Assert.Null(View<ImageView>("cropDiseaseImage").Bitmap);
+                Assert.Contains("Dosage : 0.5 ml per litre", Rows("grdCropDiseaseNew"));
+                Row("grdCropDiseaseNew", 0);
+                Assert.Equal("Quarimida", Text("PdName"));
+                Assert.Null(View<ImageView>("image_view_of_plant").Bitmap);
+                Assert.Empty(Device.Dialogs);
+                Drawer("C_Nav_Events");
+                Assert.Equal(new[] { "Spraying Quarimida on cotton", "Late blight control in potato" }, Rows("tblDisListView"));
             }
             finally
             {
