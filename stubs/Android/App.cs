@@ -53,8 +53,10 @@ namespace Android.App
             {
                 ShouldListenTo = source => source.Name == "System.Net.Http",
                 Sample = (ref ActivityCreationOptions<ActivityContext> options) => ActivitySamplingResult.AllData,
+                ActivityStopped = request => Looper.MainLooper.Request(-1),
                 ActivityStarted = request =>
                 {
+                    Looper.MainLooper.Request(1);
                     if (Looper.MainLooper.IsCurrentThread)
                     {
                         Console.Error.WriteLine("The app's main thread waits on " + request.GetTagItem("url.full"));

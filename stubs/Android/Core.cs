@@ -74,6 +74,7 @@ namespace Android.OS
     {
         readonly List<(long due, long seq, Action action)> queue = new List<(long, long, Action)>();
         long seq;
+        int requests;
 
         public static Looper MainLooper { get; } = new Looper();
 
@@ -101,8 +102,18 @@ namespace Android.OS
             }
         }
 
+        // Network requests of the app in flight: their answers are work to come.
+        internal void Request(int change)
+        {
+            lock (queue)
+            {
+                requests += change;
+                Monitor.PulseAll(queue);
+            }
+        }
+
         // Runs what is due now, then waits for work that other threads post, until none has come
-        // for quietMillis. Delayed work waits for Advance.
+        // for quietMillis and no request is in flight. Delayed work waits for Advance.
         public void RunUntilIdle(int quietMillis = 300)
         {
             while (true)
@@ -113,8 +124,12 @@ namespace Android.OS
                     next = TakeDue();
                     if (next == null)
                     {
-                        Monitor.Wait(queue, quietMillis);
+                        bool woken = Monitor.Wait(queue, quietMillis);
                         next = TakeDue();
+                        if (next == null && (woken || requests > 0))
+                        {
+                            continue;
+                        }
                         if (next == null)
                         {
                             return;

@@ -31,7 +31,6 @@ namespace QuariRix.Tests
                 if (server == null)
                 {
                     Up();
-                    server.SetEnvironment();
                 }
                 return server;
             }
@@ -43,6 +42,7 @@ namespace QuariRix.Tests
             server?.Dispose();
             server = KisanServer.Start(dataDir, port, server?.StoreDir);
             port = server.Port;
+            server.SetEnvironment();
         }
 
         public static void Down() => server.Dispose();
