@@ -85,7 +85,7 @@ namespace QuariRix
                 for (int i = 0; i < ProductList.Count; i++)
                 {
                     string productEntry = Convert.ToString(ProductList[i]);
-                    string[] productParts = productEntry.Split('_');
+                    string[] productParts = productEntry.Split('\u001f');
                     int ccong;
                     ccong = productParts.Count();
                     if (ccong > 1)
@@ -196,7 +196,7 @@ namespace QuariRix
                 JArray jsonProductResponse = JArray.Parse(products);
                 for (int i = 0; i < jsonProductResponse.Count; i++)
                 {
-                    string productEntry = jsonProductResponse[i]["Productname"].ToString() + "_" + jsonProductResponse[i]["Dosage"].ToString() + "_" + jsonProductResponse[i]["Productid"].ToString();
+                    string productEntry = jsonProductResponse[i]["Productname"].ToString() + "\u001f" + jsonProductResponse[i]["Dosage"].ToString() + "\u001f" + jsonProductResponse[i]["Productid"].ToString();
                     ProductList.Add(productEntry);
                 }
             }

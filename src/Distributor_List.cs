@@ -71,7 +71,7 @@ namespace QuariRix
             for (int i = 0; i < DistributorList.Count; i++)
             {
                 String newLine = Convert.ToString(DistributorList[i]);
-                var newstr = newLine.Split('_');
+                var newstr = newLine.Split('\u001f');
                 Spacecraft sp1 = new Spacecraft(Convert.ToString(newstr[0]), Convert.ToString(newstr[1]), Convert.ToString(newstr[2]));
                 spacecrafts.Add(sp1);
             }
@@ -94,7 +94,7 @@ namespace QuariRix
                 JArray array = JArray.Parse(result);
                 for (int i = 0; i <= array.Count - 1; i++)
                 {
-                    string aa = ((array[i]["Name"])).ToString() + "_" + ((array[i]["Address"])).ToString() + "_" + ((array[i]["Mobile"])).ToString();
+                    string aa = ((array[i]["Name"])).ToString() + "\u001f" + ((array[i]["Address"])).ToString() + "\u001f" + ((array[i]["Mobile"])).ToString();
                     DistributorList.Add(aa);
                 }
             }

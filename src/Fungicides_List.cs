@@ -68,7 +68,7 @@ namespace QuariRix
                 for (int i = 0; i < ProductList.Count; i++)
                 {
                     string newLine = Convert.ToString(ProductList[i]);
-                    var newstr = newLine.Split('_');
+                    var newstr = newLine.Split('\u001f');
                     if (newstr.Count() > 1)
                     {
                         TableRow tr1 = new TableRow(this.Activity);
@@ -147,7 +147,7 @@ namespace QuariRix
                 JArray array = JArray.Parse(result);
                 for (int i = 0; i <= array.Count - 1; i++)
                 {
-                    string aa = ((array[i]["ProductId"])).ToString() + "_" + ((array[i]["Productname"])).ToString() + "_" + ((array[i]["TechName"])).ToString();
+                    string aa = ((array[i]["ProductId"])).ToString() + "\u001f" + ((array[i]["Productname"])).ToString() + "\u001f" + ((array[i]["TechName"])).ToString();
                     ProductList.Add(aa);
                 }
             }

@@ -3,9 +3,9 @@
  * id read from the ProductDescription shared preferences. OnCreateView inflates the views, opens a
  * spinner dialog and starts a thread that immediately posts its work back to the UI thread. That
  * work downloads the image and calls GetProductDescription off the UI thread, to fill
- * ProductDescription with underscore-joined records, and then calls BindDetails to split them into the views. It dismisses
- * the dialog after a 100 ms delay. GetProductDescription must run before BindDetails, because the
- * list is their only link.
+ * ProductDescription with records joined by the unit separator (U+001F), and then calls
+ * BindDetails to split them into the views. It dismisses the dialog after a 100 ms delay.
+ * GetProductDescription must run before BindDetails, because the list is their only link.
  */
 using System;
 using Android.App;
@@ -99,9 +99,9 @@ namespace QuariRix
                     
                     var str = Convert.ToString(ProductDescription[i]);
                     // Splitting reverses the join in GetProductDescription: parts 0 to 3 are the
-                    // name, technical name, description and table HTML, and they stay aligned only
-                    // while no field contains an underscore.
-                    string[] ProdD = str.Split('_');
+                    // name, technical name, description and table HTML; the separator is a
+                    // control character, so underscores in the fields keep them aligned.
+                    string[] ProdD = str.Split('\u001f');
                     if (ProdD.Count() > 1)
                     {
                         
@@ -147,11 +147,11 @@ namespace QuariRix
                 {
                   
                     // Each array element becomes one string, with Productname, TechName,
-                    // Description and DescriptionTable joined by underscores, as in A_B_C_
-                    // followed by the table markup.
-                    string Prod = (jObject[i]["Productname"]).ToString() + "_"
-                    + (jObject[i]["TechName"]).ToString() + "_"
-                    + (jObject[i]["Description"]).ToString() + "_"
+                    // Description and DescriptionTable joined by the unit separator U+001F, which
+                    // no field holds.
+                    string Prod = (jObject[i]["Productname"]).ToString() + "\u001f"
+                    + (jObject[i]["TechName"]).ToString() + "\u001f"
+                    + (jObject[i]["Description"]).ToString() + "\u001f"
                     
                     +( jObject[i]["DescriptionTable"]).ToString();
                     ProductDescription.Add(Prod);

@@ -65,7 +65,7 @@ namespace QuariRix
                 for (int i = 0; i < DiseaseList.Count; i++)
                 {
                     string LstDiseaseName = Convert.ToString(DiseaseList[i]);
-                    string[] Heading_URL = LstDiseaseName.Split('_');
+                    string[] Heading_URL = LstDiseaseName.Split('\u001f');
                     if (Heading_URL.Count() > 1)
                     {
                         TableRow tr = new TableRow(this.Activity);
@@ -186,7 +186,7 @@ namespace QuariRix
                 JArray JsonVal = JArray.Parse(obj);
                 for (int i = 0; i < JsonVal.Count; i++)
                 {
-                    string Contents = ((object)JsonVal[i]["Heading"]).ToString() + "_" + ((object)JsonVal[i]["VideoURL"]).ToString();
+                    string Contents = ((object)JsonVal[i]["Heading"]).ToString() + "\u001f" + ((object)JsonVal[i]["VideoURL"]).ToString();
                     DiseaseList.Add(Contents);
                 }
             }
