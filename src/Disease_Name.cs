@@ -16,6 +16,7 @@ using System;
 using Android.Support.V7.App;
 using Android.Locations;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Android.Runtime;
 using Android.Content;
 using QuariRix.WEBAPIMETHOD;
@@ -77,7 +78,7 @@ namespace QuariRix
             {
                 try
                 {
-                    adapter = new CategoryAdapter(Activity, await System.Threading.Tasks.Task.Run(() => GetSpacecrafts()));
+                    adapter = new CategoryAdapter(Activity, await Task.Run(() => GetSpacecrafts()));
                     lvdiseasename.Adapter = adapter;
                 }
                 catch (System.Exception ex)

@@ -20,6 +20,7 @@ using Android.Widget;
 using System.Collections.Generic;
 using QuariRix.WEBAPIMETHOD;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Net;
 using Android.Graphics;
 using Android.Webkit;
@@ -72,9 +73,9 @@ namespace QuariRix
                 
                 // The image address is the product id with a .jpg suffix.
                 var webUrl = "http://app.products.example/KisanImage/" + ProductId + ".jpg";
-                Bitmap bitmap = await System.Threading.Tasks.Task.Run(() => GetImageBitmapFromUrl(webUrl));
+                Bitmap bitmap = await Task.Run(() => GetImageBitmapFromUrl(webUrl));
                 IMG.SetImageBitmap(bitmap);
-                 await System.Threading.Tasks.Task.Run(() => GetProductDescription(ProductId));
+                 await Task.Run(() => GetProductDescription(ProductId));
                  BindDetails();
                 
                await System.Threading.Tasks.Task.Delay(100);

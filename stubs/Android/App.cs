@@ -59,10 +59,11 @@ namespace Android.App
                     Looper.MainLooper.Request(1);
                     if (Looper.MainLooper.IsCurrentThread)
                     {
-                        Console.Error.WriteLine("The app's main thread waits on " + request.GetTagItem("url.full"));
+                        var url = (string)request.GetTagItem("url.full");
+                        Console.Error.WriteLine("The app's main thread waits on " + url);
                         lock (MainThreadRequests)
                         {
-                            MainThreadRequests.Add((string)request.GetTagItem("url.full"));
+                            MainThreadRequests.Add(url);
                         }
                     }
                 },
