@@ -18,18 +18,26 @@ namespace QuariRix
                 URL url = new URL(urlString);
                 using (var urlConnection = (HttpURLConnection)url.OpenConnection())
                 {
-                    if (urlConnection.ResponseCode == Java.Net.HttpStatus.Ok)
+                    Java.IO.BufferedReader reader = null;
+                    try
                     {
-                        Java.IO.BufferedReader reader = new Java.IO.BufferedReader(new Java.IO.InputStreamReader(urlConnection.InputStream));
-                        System.Text.StringBuilder sb = new System.Text.StringBuilder();
-
-                        String inputLine;
-                        while ((inputLine = reader.ReadLine()) != null)
+                        if (urlConnection.ResponseCode == Java.Net.HttpStatus.Ok)
                         {
-                            sb.Append(inputLine);
-                        }
+                            reader = new Java.IO.BufferedReader(new Java.IO.InputStreamReader(urlConnection.InputStream));
+                            System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
-                        stream = sb.ToString();
+                            String inputLine;
+                            while ((inputLine = reader.ReadLine()) != null)
+                            {
+                                sb.Append(inputLine);
+                            }
+
+                            stream = sb.ToString();
+                        }
+                    }
+                    finally
+                    {
+                        reader?.Close();
                         urlConnection.Disconnect();
                     }
                 }
