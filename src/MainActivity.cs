@@ -83,10 +83,8 @@ namespace QuariRix
 
                     }
                 }
-                var f = Typeface.CreateFromAsset(this.Assets, "Arcon-Regular.otf");
                 // Index 0 is the first header view of the navigation view.
                 View headerView = navigationView.GetHeaderView(0);
-                var txtmail = headerView.FindViewById<TextView>(Resource.Id.NavHeadermail);
                 imgProfile = headerView.FindViewById<ImageView>(Resource.Id.imgProfile);
                 txtName = headerView.FindViewById<TextView>(Resource.Id.NavHeadername);
                 txtName.Typeface = fonts;
@@ -184,12 +182,10 @@ namespace QuariRix
         /// </summary>
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            string str = "";
             MenuInflater.Inflate(Resource.Menu.action_items, menu);
             if (menu != null)
             {
                 menu.FindItem(Resource.Id.menu_notification).SetVisible(true);
-                IMenuItem menu_profile = menu.FindItem(Resource.Id.menu_profile);
             }
             return base.OnCreateOptionsMenu(menu);
         }
@@ -231,14 +227,13 @@ namespace QuariRix
                         var fragmentname = fragment.ToString().Split('{');
                         // Detail pages step back to their list, so Disease_Details goes to
                         // Disease_Name.
-                        if (fragmentname[0].ToString() == "Disease_Details")
+                        if (fragmentname[0] == "Disease_Details")
                         {
                             FragmentTransaction fragmentTransaction = FragmentManager.BeginTransaction();
                             fragmentTransaction.Replace(Resource.Id.frameLayout, new Disease_Name()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
-                        var FDName = fragment.ToString().Split('{');
-                        if (FDName[0].ToString() == "Disease_Name")
+                        if (fragmentname[0] == "Disease_Name")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new Disease_Master()).AddToBackStack(null).Commit();
@@ -250,61 +245,53 @@ namespace QuariRix
 
                         // CropDiseaseNew steps back to Disease_Details, one level into the disease
                         // chain.
-                        var FCropName = fragment.ToString().Split('{');
-                        if (FCropName[0].ToString() == "CropDiseaseNew")
+                        if (fragmentname[0] == "CropDiseaseNew")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new Disease_Details()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
-                        var compdis = fragment.ToString().Split('{');
                         // Category_list returns to the home page, while Fungicides_List below
                         // returns to Category_list, giving home, then categories, then the list.
-                        if (compdis[0].ToString() == "Category_list")
+                        if (fragmentname[0] == "Category_list")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new HomeFragment()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
-                        var disList = fragment.ToString().Split('{');
-                        if (disList[0].ToString() == "Fungicides_List")
+                        if (fragmentname[0] == "Fungicides_List")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new Category_list()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
-                        var pstr = fragment.ToString().Split('{');
                         // Distributors, About, events, contact and the disease master all return
                         // straight to HomeFragment.
-                        if (pstr[0].ToString() == "Distributor_List")
+                        if (fragmentname[0] == "Distributor_List")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new HomeFragment()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
-                        var alst = fragment.ToString().Split('{');
-                        if (alst[0].ToString() == "About_Us")
+                        if (fragmentname[0] == "About_Us")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new HomeFragment()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
-                        var tutor = fragment.ToString().Split('{');
-                        if (tutor[0].ToString() == "About_Us")
+                        if (fragmentname[0] == "About_Us")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new HomeFragment()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
-                        var evt = fragment.ToString().Split('{');
-                        if (evt[0].ToString() == "VideosEvt")
+                        if (fragmentname[0] == "VideosEvt")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new HomeFragment()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
-                        var comp = fragment.ToString().Split('{');
-                        if (comp[0].ToString() == "Contactus")
+                        if (fragmentname[0] == "Contactus")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new HomeFragment()).AddToBackStack(null).Commit();
@@ -312,8 +299,7 @@ namespace QuariRix
                         }
 
 
-                        var pdemail = fragment.ToString().Split('{');
-                        if (pdemail[0].ToString() == "Product_Description")
+                        if (fragmentname[0] == "Product_Description")
                         {
                             // Product_Description has two possible parents, and the From value
                             // stored in the ProductDescription preferences chooses between them:
@@ -336,20 +322,18 @@ namespace QuariRix
                                 this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                             }
                         }
-                        var Varname = fragment.ToString().Split('{');
-                        if (Varname[0].ToString() == "Disease_Master")
+                        if (fragmentname[0] == "Disease_Master")
                         {
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             transaction.Replace(Resource.Id.frameLayout, new HomeFragment()).AddToBackStack(null).Commit();
                             this.OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.abc_fade_out);
                         }
 
-                        var Home = fragment.ToString().Split('{');
                         // On the home page the first press only sets the exit flag and shows a
                         // toast, and a second press inside the 2000 ms window shows the dialog.
                         // For example, presses at 0 s and 1.5 s open the dialog, while a press at
                         // 2.5 s sets the flag again.
-                        if (Home[0].ToString() == "HomeFragment")
+                        if (fragmentname[0] == "HomeFragment")
                         {
                             if (doubleBackToExitPressedOnce)
                             {
