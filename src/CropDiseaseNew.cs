@@ -159,23 +159,18 @@ namespace QuariRix
         {
             TableRow tablerow = sender as TableRow;
 
-            int rowId = tablerow.Id;
-
-            var cmdid = tablerow.Tag;
-            var observer = tablerow.ViewTreeObserver;
             tablerow.Selected=true;
              tablerow.SetBackgroundColor(Android.Graphics.Color.Cyan);
           
-            string rowIddd = e.ToString();
-            string cmdiddd= cmdid.ToString();
+            string productId = tablerow.Tag.ToString();
             Bundle bundle = new Bundle();
-            bundle.PutString("ProductId", cmdiddd);
+            bundle.PutString("ProductId", productId);
 
-            ISharedPreferences pdfinfo = Android.App.Application.Context.GetSharedPreferences("ProductDescription", FileCreationMode.Private);
-            ISharedPreferencesEditor pdfeditor = pdfinfo.Edit();
-            pdfeditor.PutString("ProductId", cmdiddd);
-            pdfeditor.PutString("From", "CDIS");
-            pdfeditor.Apply();
+            ISharedPreferences productInfo = Android.App.Application.Context.GetSharedPreferences("ProductDescription", FileCreationMode.Private);
+            ISharedPreferencesEditor productEditor = productInfo.Edit();
+            productEditor.PutString("ProductId", productId);
+            productEditor.PutString("From", "CDIS");
+            productEditor.Apply();
 
             FragmentTransaction trans = FragmentManager.BeginTransaction();
             Product_Description myFragment = new Product_Description();

@@ -116,26 +116,22 @@ namespace QuariRix
         public void tr_Click(object sender, EventArgs e)
         {
             TableRow trRow = sender as TableRow;
-            int a = trRow.Id;
-            Java.Lang.Object a1 = trRow.Tag;
-            var s = trRow.ViewTreeObserver;
-            var c = trRow.Selected = true;
+            trRow.Selected = true;
             trRow.SetBackgroundColor(Android.Graphics.Color.Cyan);
-            string str = e.ToString();
-            string str1 = a1.ToString();
+            string productId = trRow.Tag.ToString();
             Bundle bundle = new Bundle();
-            bundle.PutString("ProductId", str1);
-            var prefs2 = Application.Context.GetSharedPreferences("ProductDescription", FileCreationMode.Private);
-            var prefEditor2 = prefs2.Edit();
-            prefEditor2.PutString("ProductId", str1);
-            prefEditor2.PutString("From", "PLIST");
-            prefEditor2.Apply();
+            bundle.PutString("ProductId", productId);
+            var prefs = Application.Context.GetSharedPreferences("ProductDescription", FileCreationMode.Private);
+            var prefEditor = prefs.Edit();
+            prefEditor.PutString("ProductId", productId);
+            prefEditor.PutString("From", "PLIST");
+            prefEditor.Apply();
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            Product_Description od = new Product_Description();
-            transaction.Add(Resource.Id.frameLayout, od);
+            Product_Description fragment = new Product_Description();
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
-            od.Arguments = bundle;
+            fragment.Arguments = bundle;
         }
         public void GetProductList(string ID)
         {

@@ -155,17 +155,11 @@ namespace QuariRix
         }       
         public void tr_Click(Object sender, EventArgs e)
         {
-            TableRow tv = sender as TableRow;
-            int rv_Id = tv.Id;
-            var TagURL = tv.Tag;
+            TableRow tr = sender as TableRow;
+            tr.Selected = true;
+            tr.SetBackgroundColor(Android.Graphics.Color.Cyan);
 
-            var treeObserver = tv.ViewTreeObserver;
-            bool b = (tv.Selected = true);
-            tv.SetBackgroundColor(Android.Graphics.Color.Cyan);
-
-            var tvalue = e.ToString();
-            var newValue = TagURL.ToString();
-            string[] Heading_URL = newValue.Split('#');
+            string[] Heading_URL = tr.Tag.ToString().Split('#');
             Bundle args = new Bundle();
             args.PutString("URL", Convert.ToString(Heading_URL[0]));
             args.PutString("Heading", Convert.ToString(Heading_URL[1]));
