@@ -84,7 +84,7 @@ namespace QuariRix
             {
                 for (int i = 0; i < ProductList.Count; i++)
                 {
-                    string productEntry = Convert.ToString(ProductList[i]);
+                    string productEntry = ProductList[i];
                     string[] productParts = productEntry.Split('\u001f');
                     int ccong;
                     ccong = productParts.Count();
@@ -96,7 +96,7 @@ namespace QuariRix
                         trhead.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                         trhead.SetPadding(5, 5, 4, 4);
 
-                        var productNamehead = new TextView(this.Activity) { TextFormatted = Html.FromHtml(Convert.ToString(productParts[0]) + " <a href=\"\" style=\"color: blue\">More Detail</a>") };
+                        var productNamehead = new TextView(this.Activity) { TextFormatted = Html.FromHtml(productParts[0] + " <a href=\"\" style=\"color: blue\">More Detail</a>") };
                         productNamehead.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
                         productNamehead.SetTextColor(Color.ParseColor("#000000"));
                         productNamehead.TextSize = 30;
@@ -104,7 +104,7 @@ namespace QuariRix
 
                         trhead.AddView(productNamehead);
                         tblProductsList.AddView(trhead, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
-                        trhead.Tag = Convert.ToString(productParts[2]);
+                        trhead.Tag = productParts[2];
                         trhead.Click += tr1_Click;
 
                         var tr3head = new TableRow(this.Activity);
@@ -123,7 +123,7 @@ namespace QuariRix
                         tr.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                         tr.SetPadding( 5, 5, 4, 4);
 
-                        var productName = new TextView(this.Activity) { Text = "Dosage : "+ Convert.ToString(productParts[1])};
+                        var productName = new TextView(this.Activity) { Text = "Dosage : "+ productParts[1]};
                         productName.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
                         
                         productName.TextSize = 14;

@@ -70,9 +70,9 @@ namespace QuariRix
 
             for (int i = 0; i < DistributorList.Count; i++)
             {
-                String newLine = Convert.ToString(DistributorList[i]);
+                String newLine = DistributorList[i];
                 var newstr = newLine.Split('\u001f');
-                Spacecraft sp1 = new Spacecraft(Convert.ToString(newstr[0]), Convert.ToString(newstr[1]), Convert.ToString(newstr[2]));
+                Spacecraft sp1 = new Spacecraft(newstr[0], newstr[1], newstr[2]);
                 spacecrafts.Add(sp1);
             }
 

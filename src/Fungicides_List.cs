@@ -67,7 +67,7 @@ namespace QuariRix
             {
                 for (int i = 0; i < ProductList.Count; i++)
                 {
-                    string newLine = Convert.ToString(ProductList[i]);
+                    string newLine = ProductList[i];
                     var newstr = newLine.Split('\u001f');
                     if (newstr.Count() > 1)
                     {
@@ -79,7 +79,7 @@ namespace QuariRix
                         tr1.SetBackgroundColor(Android.Graphics.Color.White);
                         tr1.SetPadding(0, 0, 0, 4);
                         ImageView im = new ImageView(this.Activity);
-                        string src = "http://app.kisanimages.example/KisanImage/" + Convert.ToString(newstr[0]) + ".jpg";
+                        string src = "http://app.kisanimages.example/KisanImage/" + newstr[0] + ".jpg";
                         Bitmap image = await Task.Run(() => GetImageBitmapFromUrl(src));
                         im.SetImageBitmap(image);
                         im.SetPadding(0, 40, 0, 0);
@@ -87,12 +87,12 @@ namespace QuariRix
                         tr1.AddView(im);
 
                         TextView txt1 = new TextView(this.Activity);
-                        txt1.Text = Convert.ToString(newstr[1]) + "\n\n" + Convert.ToString(newstr[2]);
+                        txt1.Text = newstr[1] + "\n\n" + newstr[2];
                         txt1.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                         txt1.SetPadding(30, 80, 0, 0);
                         txt1.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
                         tr1.AddView(txt1);
-                        tr1.Tag = Convert.ToString(newstr[0]);
+                        tr1.Tag = newstr[0];
                         tr1.Click += new EventHandler(tr_Click);
                         tblProductsList.AddView(tr1, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
 

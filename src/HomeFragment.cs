@@ -82,9 +82,8 @@ namespace QuariRix
                     WebClient wc1 = new WebClient();
                     var response1 = await Task.Run(() => wc1.DownloadString("https://geoip-db.com/json/geoip.php"));
                     string[] text = response1.Split(':');
-                    string[] text1 = (text[3]).ToString().Split(',');
-                    var name = (text1[0]).ToString();
-                    strCity = name = (text1[0]).ToString().Substring(1, (text1[0]).ToString().Length - 2);
+                    string[] text1 = text[3].Split(',');
+                    strCity = text1[0].Substring(1, text1[0].Length - 2);
                     txtNameWeather1.Text = strCity;
                 }catch(Exception)
                 {
@@ -236,8 +235,7 @@ namespace QuariRix
 
         public Bitmap BaseStringToBitmap(string imagedata)
         {
-            string baseString = imagedata;
-            byte[] bytearray = Convert.FromBase64String(baseString);
+            byte[] bytearray = Convert.FromBase64String(imagedata);
             return BitmapFactory.DecodeByteArray(bytearray, 0, bytearray.Length);
         }
 

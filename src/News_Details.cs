@@ -32,13 +32,11 @@ namespace QuariRix
             try { IMG.SetImageBitmap(BaseStringToBitmap(Images)); } catch (Exception) { }
 
            
-            String SPannnable = News;
-            txtTableDesc.LoadData((string)SPannnable, "text/html", null);
+            txtTableDesc.LoadData(News, "text/html", null);
         }
         public Bitmap BaseStringToBitmap(string imagedata)
         {
-            string base64String = imagedata;
-            var imageArr = Convert.FromBase64String(base64String);
+            var imageArr = Convert.FromBase64String(imagedata);
             return BitmapFactory.DecodeByteArray(imageArr, 0, imageArr.Length);
         }
     }

@@ -98,7 +98,7 @@ namespace QuariRix
                 for (int i = 0; i < ProductDescription.Count; i++)
                 {
                     
-                    var str = Convert.ToString(ProductDescription[i]);
+                    var str = ProductDescription[i];
                     // Splitting reverses the join in GetProductDescription: parts 0 to 3 are the
                     // name, technical name, description and table HTML; the separator is a
                     // control character, so underscores in the fields keep them aligned.
@@ -106,9 +106,9 @@ namespace QuariRix
                     if (ProdD.Count() > 1)
                     {
                         
-                        txtName.Text = Convert.ToString(ProdD[0]);
-                        txtTechnicalname.Text = Convert.ToString(ProdD[1]);
-                        txtDescription.Text = Convert.ToString(ProdD[2]);
+                        txtName.Text = ProdD[0];
+                        txtTechnicalname.Text = ProdD[1];
+                        txtDescription.Text = ProdD[2];
                         // A style block is prepended so the table and its cells span the full
                         // width with 1px black borders.
                         var HTMLDATA = "<style>table, th, td{" +
@@ -116,7 +116,7 @@ namespace QuariRix
                         "border-collapse:collapse;" +
                         "width:100%;" +
                         "border: 1px solid black;" +
-                        "}</style >" + Convert.ToString(ProdD[3]);
+                        "}</style >" + ProdD[3];
                         // Setting a plain WebViewClient keeps any link navigation inside this
                         // WebView rather than handing it to another app.
                         txtTableDesc.SetWebViewClient(new WebViewClient());

@@ -49,7 +49,7 @@ namespace QuariRix
 
         public void TryToGetPermissions()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 GetPermissionsAsync();
                 return;

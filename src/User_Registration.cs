@@ -249,8 +249,8 @@ namespace QuariRix
                 JArray JsonVal = JArray.Parse(obj);
                 for (int i = 0; i < JsonVal.Count; i++)
                 {
-                    string StateName = ((object)JsonVal[i]["StateName"]).ToString();
-                    string StateCode = ((object)JsonVal[i]["StateCode"]).ToString();
+                    string StateName = JsonVal[i]["StateName"].ToString();
+                    string StateCode = JsonVal[i]["StateCode"].ToString();
                     ListStateName.Add(StateName);
                 }
             }
@@ -271,8 +271,8 @@ namespace QuariRix
                     JArray JsonVal = JArray.Parse(obj);
                     for (int i = 0; i < JsonVal.Count; i++)
                     {
-                        string Profession = ((object)JsonVal[i]["Profession"]).ToString();
-                        string Profession_ID = ((object)JsonVal[i]["Id"]).ToString();
+                        string Profession = JsonVal[i]["Profession"].ToString();
+                        string Profession_ID = JsonVal[i]["Id"].ToString();
                         ListProfession.Add(Profession);
                     }
                 }
@@ -294,8 +294,8 @@ namespace QuariRix
                     JArray JsonVal = JArray.Parse(obj);
                     for (int i = 0; i < JsonVal.Count; i++)
                     {
-                        string DistrictName = ((object)JsonVal[i]["DistrictName"]).ToString();
-                        string DistrictCode = ((object)JsonVal[i]["DistrictCode"]).ToString();
+                        string DistrictName = JsonVal[i]["DistrictName"].ToString();
+                        string DistrictCode = JsonVal[i]["DistrictCode"].ToString();
                         ListDistrictName.Add(DistrictName);
                     }
                 }
@@ -344,8 +344,8 @@ namespace QuariRix
                     JArray JsonVal = JArray.Parse(obj);
                     for (int i = 0; i < JsonVal.Count; i++)
                     {
-                        string DistrictName = ((object)JsonVal[i]["TalukaName"]).ToString();
-                        string DistrictCode = ((object)JsonVal[i]["TalukaCode"]).ToString();
+                        string DistrictName = JsonVal[i]["TalukaName"].ToString();
+                        string DistrictCode = JsonVal[i]["TalukaCode"].ToString();
                         ListTalukaName.Add(DistrictName);
                     }
                 }

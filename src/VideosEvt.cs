@@ -64,7 +64,7 @@ namespace QuariRix
             {
                 for (int i = 0; i < DiseaseList.Count; i++)
                 {
-                    string LstDiseaseName = Convert.ToString(DiseaseList[i]);
+                    string LstDiseaseName = DiseaseList[i];
                     string[] Heading_URL = LstDiseaseName.Split('\u001f');
                     if (Heading_URL.Count() > 1)
                     {
@@ -74,11 +74,10 @@ namespace QuariRix
 
                         //Image
                         ImageView img = new ImageView(this.Activity);
-                        string[] URL = Convert.ToString(Heading_URL[1]).Split('/');
 
                         try
                         {
-                            string sampleUrl = Convert.ToString(Heading_URL[1]);
+                            string sampleUrl = Heading_URL[1];
                             int pTFrom = sampleUrl.IndexOf("/") + "/".Length;
                             int pTo = sampleUrl.LastIndexOf("?");
                             if (pTo < 0)
@@ -115,7 +114,7 @@ namespace QuariRix
                         tr.AddView(img);                        
 
                         //Link
-                        string TagURL = Convert.ToString(Heading_URL[1]) + "#" + Convert.ToString(Heading_URL[0]);
+                        string TagURL = Heading_URL[1] + "#" + Heading_URL[0];
                         tr.Tag = TagURL;
                         tr.Click += tr_Click;
                         tblProductsList.AddView(tr, new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 1f));
@@ -126,7 +125,7 @@ namespace QuariRix
                         tr1s.SetPadding(5, 5, 4, 4);
 
                         TextView DisName = new TextView(this.Activity);
-                        DisName.Text = Convert.ToString(Heading_URL[0]);
+                        DisName.Text = Heading_URL[0];
                         DisName.SetTextColor(Android.Graphics.Color.ParseColor("#000000"));
                         DisName.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
                         DisName.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
@@ -161,8 +160,8 @@ namespace QuariRix
 
             string[] Heading_URL = tr.Tag.ToString().Split('#');
             Bundle args = new Bundle();
-            args.PutString("URL", Convert.ToString(Heading_URL[0]));
-            args.PutString("Heading", Convert.ToString(Heading_URL[1]));
+            args.PutString("URL", Heading_URL[0]);
+            args.PutString("Heading", Heading_URL[1]);
             var transaction = FragmentManager.BeginTransaction();
             Video_Play newFragment = new Video_Play();
             transaction.Add(Resource.Id.frameLayout, newFragment);
@@ -180,7 +179,7 @@ namespace QuariRix
                 JArray JsonVal = JArray.Parse(obj);
                 for (int i = 0; i < JsonVal.Count; i++)
                 {
-                    string Contents = ((object)JsonVal[i]["Heading"]).ToString() + "\u001f" + ((object)JsonVal[i]["VideoURL"]).ToString();
+                    string Contents = JsonVal[i]["Heading"].ToString() + "\u001f" + JsonVal[i]["VideoURL"].ToString();
                     DiseaseList.Add(Contents);
                 }
             }
