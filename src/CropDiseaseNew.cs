@@ -86,9 +86,7 @@ namespace QuariRix
                 {
                     string productEntry = ProductList[i];
                     string[] productParts = productEntry.Split('\u001f');
-                    int ccong;
-                    ccong = productParts.Count();
-                    if (ccong > 1)
+                    if (productParts.Count() > 1)
                     {
 
                         var trhead = new TableRow(this.Activity);
@@ -107,44 +105,44 @@ namespace QuariRix
                         trhead.Tag = productParts[2];
                         trhead.Click += tr1_Click;
 
-                        var tr3head = new TableRow(this.Activity);
-                        tr3head.SetBackgroundColor(Color.White);
-                        tr3head.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5);
-                        tr3head.SetPadding(5, 5, 4, 4);
+                        var trSpacer = new TableRow(this.Activity);
+                        trSpacer.SetBackgroundColor(Color.White);
+                        trSpacer.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5);
+                        trSpacer.SetPadding(5, 5, 4, 4);
 
-                        var productNameh3ead = new TextView(this.Activity) { Text = "" };
-                        productNameh3ead.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5);
+                        var txtSpacer = new TextView(this.Activity) { Text = "" };
+                        txtSpacer.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5);
 
-                        tr3head.AddView(productNameh3ead);
-                        tblProductsList.AddView(tr3head, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5));
+                        trSpacer.AddView(txtSpacer);
+                        tblProductsList.AddView(trSpacer, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 5));
 
-                        var tr = new TableRow(this.Activity);
-                        tr.SetBackgroundColor(Color.White);
-                        tr.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-                        tr.SetPadding( 5, 5, 4, 4);
+                        var trDosage = new TableRow(this.Activity);
+                        trDosage.SetBackgroundColor(Color.White);
+                        trDosage.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                        trDosage.SetPadding( 5, 5, 4, 4);
 
-                        var productName = new TextView(this.Activity) { Text = "Dosage : "+ productParts[1]};
-                        productName.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+                        var txtDosage = new TextView(this.Activity) { Text = "Dosage : "+ productParts[1]};
+                        txtDosage.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
                         
-                        productName.TextSize = 14;
-                        productName.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                        txtDosage.TextSize = 14;
+                        txtDosage.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
-                        tr.AddView(productName);
-                        tblProductsList.AddView(tr, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+                        trDosage.AddView(txtDosage);
+                        tblProductsList.AddView(trDosage, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
 
                      
                         
 
-                        var tr3 = new TableRow(this.Activity);
-                        tr3.SetBackgroundColor(Color.ParseColor("#617c9e"));
-                        tr3.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1);
-                        tr3.SetPadding( 5, 5, 4, 4);
+                        var trLine = new TableRow(this.Activity);
+                        trLine.SetBackgroundColor(Color.ParseColor("#617c9e"));
+                        trLine.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1);
+                        trLine.SetPadding( 5, 5, 4, 4);
 
-                        var productName3 = new TextView(this.Activity) { Text = "" };
-                        productName3.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1);
+                        var txtLine = new TextView(this.Activity) { Text = "" };
+                        txtLine.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1);
 
-                        tr3.AddView(productName3);
-                        tblProductsList.AddView(tr3, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1));
+                        trLine.AddView(txtLine);
+                        tblProductsList.AddView(trLine, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1));
 
                         iRowCount = iRowCount + 1;
                     }

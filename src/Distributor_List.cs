@@ -70,10 +70,10 @@ namespace QuariRix
 
             for (int i = 0; i < DistributorList.Count; i++)
             {
-                String newLine = DistributorList[i];
-                var newstr = newLine.Split('\u001f');
-                Spacecraft sp1 = new Spacecraft(newstr[0], newstr[1], newstr[2]);
-                spacecrafts.Add(sp1);
+                String distributorEntry = DistributorList[i];
+                var distributorParts = distributorEntry.Split('\u001f');
+                Spacecraft spacecraft = new Spacecraft(distributorParts[0], distributorParts[1], distributorParts[2]);
+                spacecrafts.Add(spacecraft);
             }
 
             return spacecrafts;
@@ -94,8 +94,8 @@ namespace QuariRix
                 JArray array = JArray.Parse(result);
                 for (int i = 0; i <= array.Count - 1; i++)
                 {
-                    string aa = ((array[i]["Name"])).ToString() + "\u001f" + ((array[i]["Address"])).ToString() + "\u001f" + ((array[i]["Mobile"])).ToString();
-                    DistributorList.Add(aa);
+                    string distributorEntry = ((array[i]["Name"])).ToString() + "\u001f" + ((array[i]["Address"])).ToString() + "\u001f" + ((array[i]["Mobile"])).ToString();
+                    DistributorList.Add(distributorEntry);
                 }
             }
             catch (Exception ex)

@@ -67,19 +67,17 @@ namespace QuariRix
             {
                 for (int i = 0; i < ProductList.Count; i++)
                 {
-                    string newLine = ProductList[i];
-                    var newstr = newLine.Split('\u001f');
-                    if (newstr.Count() > 1)
+                    string productEntry = ProductList[i];
+                    var productParts = productEntry.Split('\u001f');
+                    if (productParts.Count() > 1)
                     {
                         TableRow tr1 = new TableRow(this.Activity);
                         tr1.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                         tr1.SetPadding(-30, 13, 2, 2);
-                        TableRow.LayoutParams llp = new TableRow.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
-                        llp.SetMargins(-300, 0, 0, 5);
                         tr1.SetBackgroundColor(Android.Graphics.Color.White);
                         tr1.SetPadding(0, 0, 0, 4);
                         ImageView im = new ImageView(this.Activity);
-                        string src = "http://app.kisanimages.example/KisanImage/" + newstr[0] + ".jpg";
+                        string src = "http://app.kisanimages.example/KisanImage/" + productParts[0] + ".jpg";
                         Bitmap image = await Task.Run(() => GetImageBitmapFromUrl(src));
                         im.SetImageBitmap(image);
                         im.SetPadding(0, 40, 0, 0);
@@ -87,12 +85,12 @@ namespace QuariRix
                         tr1.AddView(im);
 
                         TextView txt1 = new TextView(this.Activity);
-                        txt1.Text = newstr[1] + "\n\n" + newstr[2];
+                        txt1.Text = productParts[1] + "\n\n" + productParts[2];
                         txt1.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                         txt1.SetPadding(30, 80, 0, 0);
                         txt1.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
                         tr1.AddView(txt1);
-                        tr1.Tag = newstr[0];
+                        tr1.Tag = productParts[0];
                         tr1.Click += new EventHandler(tr_Click);
                         tblProductsList.AddView(tr1, new TableLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
 
@@ -143,8 +141,8 @@ namespace QuariRix
                 JArray array = JArray.Parse(result);
                 for (int i = 0; i <= array.Count - 1; i++)
                 {
-                    string aa = ((array[i]["ProductId"])).ToString() + "\u001f" + ((array[i]["Productname"])).ToString() + "\u001f" + ((array[i]["TechName"])).ToString();
-                    ProductList.Add(aa);
+                    string productEntry = ((array[i]["ProductId"])).ToString() + "\u001f" + ((array[i]["Productname"])).ToString() + "\u001f" + ((array[i]["TechName"])).ToString();
+                    ProductList.Add(productEntry);
                 }
             }
             catch (Exception ex)

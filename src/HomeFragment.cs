@@ -154,7 +154,6 @@ namespace QuariRix
                 url = PropertyClass.APIRequest("28", "77");
                 result = h.GetHTTPData(url);
                 openWeatherMap = global::Newtonsoft.Json.JsonConvert.DeserializeObject<OpenWeatherMap>(result);
-                var place = "{openWeatherMap.name},{openWeatherMap.sys.country}";
             }
             catch (Exception ex)
             { }
@@ -174,8 +173,8 @@ namespace QuariRix
         public void imgProduct_Click(object sender, EventArgs e)
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            Category_list fc1 = new Category_list();
-            transaction.Add(Resource.Id.frameLayout, fc1);
+            Category_list fragment = new Category_list();
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
         }
@@ -190,32 +189,32 @@ namespace QuariRix
         public void imgCropDisease_Click(object sender, EventArgs e)
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            Disease_Master fc1 = new Disease_Master();
-            transaction.Add(Resource.Id.frameLayout, fc1);
+            Disease_Master fragment = new Disease_Master();
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
         }
         public void imgVideo_Click(object sender, EventArgs e)
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            VideosEvt fc1 = new VideosEvt();
-            transaction.Add(Resource.Id.frameLayout, fc1);
+            VideosEvt fragment = new VideosEvt();
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
         }
         public void imgDistributor_Click(object sender, EventArgs e)
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            Distributor_List fc1 = new Distributor_List();
-            transaction.Add(Resource.Id.frameLayout, fc1);
+            Distributor_List fragment = new Distributor_List();
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
         }
         public void imgContactUs_Click(object sender, EventArgs e)
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            Contactus fc1 = new Contactus();
-            transaction.Add(Resource.Id.frameLayout, fc1);
+            Contactus fragment = new Contactus();
+            transaction.Add(Resource.Id.frameLayout, fragment);
             transaction.Remove(this);
             transaction.Commit();
         }

@@ -344,9 +344,9 @@ namespace QuariRix
                     JArray JsonVal = JArray.Parse(obj);
                     for (int i = 0; i < JsonVal.Count; i++)
                     {
-                        string DistrictName = JsonVal[i]["TalukaName"].ToString();
-                        string DistrictCode = JsonVal[i]["TalukaCode"].ToString();
-                        ListTalukaName.Add(DistrictName);
+                        string TalukaName = JsonVal[i]["TalukaName"].ToString();
+                        string TalukaCode = JsonVal[i]["TalukaCode"].ToString();
+                        ListTalukaName.Add(TalukaName);
                     }
                 }
                 catch (System.Exception ex)

@@ -20,11 +20,11 @@ namespace QuariRix
     [Activity(Label = "IxdeTra")]
     public class VideosEvt : Fragment
     {
-        List<string> DiseaseList = new List<string>();
+        List<string> VideoList = new List<string>();
         int iRowCount;
         LinearLayout lytDiseaseName;
         string CropId, CropName, DiseaseName;
-        TableLayout tblProductsList;
+        TableLayout tblVideoList;
 
         KisanappWebMethod webConnetor;
 
@@ -40,7 +40,7 @@ namespace QuariRix
         {           
             View view = inflater.Inflate(Resource.Layout.TabEvents, container, false);
             webConnetor = new KisanappWebMethod();
-            tblProductsList = view.FindViewById<TableLayout>(Resource.Id.tblDisListView);
+            tblVideoList = view.FindViewById<TableLayout>(Resource.Id.tblDisListView);
 
             ProgressDialog progressDialog = ProgressDialog.Show(this.Activity, "", "Getting video list...", true);
             progressDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
@@ -62,10 +62,10 @@ namespace QuariRix
         {
             try
             {
-                for (int i = 0; i < DiseaseList.Count; i++)
+                for (int i = 0; i < VideoList.Count; i++)
                 {
-                    string LstDiseaseName = DiseaseList[i];
-                    string[] Heading_URL = LstDiseaseName.Split('\u001f');
+                    string videoEntry = VideoList[i];
+                    string[] Heading_URL = videoEntry.Split('\u001f');
                     if (Heading_URL.Count() > 1)
                     {
                         TableRow tr = new TableRow(this.Activity);
@@ -117,20 +117,20 @@ namespace QuariRix
                         string TagURL = Heading_URL[1] + "#" + Heading_URL[0];
                         tr.Tag = TagURL;
                         tr.Click += tr_Click;
-                        tblProductsList.AddView(tr, new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 1f));
+                        tblVideoList.AddView(tr, new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 1f));
 
                         //Heading                        
                         TableRow tr1s = new TableRow(this.Activity);
                         tr1s.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
                         tr1s.SetPadding(5, 5, 4, 4);
 
-                        TextView DisName = new TextView(this.Activity);
-                        DisName.Text = Heading_URL[0];
-                        DisName.SetTextColor(Android.Graphics.Color.ParseColor("#000000"));
-                        DisName.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-                        DisName.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
-                        tr1s.AddView(DisName);
-                        tblProductsList.AddView(tr1s, new TableLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent));
+                        TextView txtHeading = new TextView(this.Activity);
+                        txtHeading.Text = Heading_URL[0];
+                        txtHeading.SetTextColor(Android.Graphics.Color.ParseColor("#000000"));
+                        txtHeading.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+                        txtHeading.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
+                        tr1s.AddView(txtHeading);
+                        tblVideoList.AddView(tr1s, new TableLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent));
 
                         //Divider
                         TableRow tr2 = new TableRow(this.Activity);
@@ -141,7 +141,7 @@ namespace QuariRix
                         Line.Text = "";
                         Line.LayoutParameters = new TableRow.LayoutParams(LinearLayout.LayoutParams.MatchParent, 1);
                         tr2.AddView(Line);
-                        tblProductsList.AddView(tr2, new TableLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, 1));
+                        tblVideoList.AddView(tr2, new TableLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, 1));
 
                         iRowCount++;
                     }
@@ -174,13 +174,13 @@ namespace QuariRix
         {
             try
             {
-                DiseaseList.Clear();
+                VideoList.Clear();
                 var obj = webConnetor.GetVideos_Event();
                 JArray JsonVal = JArray.Parse(obj);
                 for (int i = 0; i < JsonVal.Count; i++)
                 {
                     string Contents = JsonVal[i]["Heading"].ToString() + "\u001f" + JsonVal[i]["VideoURL"].ToString();
-                    DiseaseList.Add(Contents);
+                    VideoList.Add(Contents);
                 }
             }
             catch (System.Exception ex)
